@@ -1,0 +1,66 @@
+using OneLine;
+
+public static class SaveDataMigrateCommand
+{
+	public static void Execute ()
+	{
+		var saveData = Main.Data.SaveData.Instance;
+		var itemInfo = ItemPersistanceInfo.Instance;
+		var stageInfo = StageClearPersistanceInfo.Instance;
+		var appInfo = ApplicationPersistanceInfo.Instance;
+		
+		itemInfo.MigrateHintItem (saveData.HintItemCount);
+		if (saveData.HasRemoveAdsItem)
+		{
+			itemInfo.AddRemoveAdsItem ();
+		}
+		var isAreaUnlockInfos = saveData.areaUnlockInfo;
+		for (var i = 0; i < isAreaUnlockInfos.Length; i++)
+		{
+			if (isAreaUnlockInfos [i])
+			{
+				stageInfo.UnlockLevel (0, i);
+			}
+		}
+		var updatInfos = saveData.UpdatInfoHistory;
+		if (saveData.UpdatInfoHistory.Count > 0)
+		{
+			for (var i = 0; i < updatInfos.Count; i++)
+			{
+				var version = updatInfos [i];
+				appInfo.AddUpdateHitory (version);
+			}
+		}
+		var soundEnable = saveData.soundOnFlag;
+		appInfo.SoundEnable = soundEnable;
+		var storeReview = saveData.reviewFlag;
+		appInfo.StoreReviewDone = true;
+		if (saveData.IsTutorialNormalFinished)
+		{
+			appInfo.AddTutorialHistory (TutorialType.Normal);
+		}
+		if (saveData.IsTutorialOneWayFinished)
+		{
+			appInfo.AddTutorialHistory (TutorialType.OneWay);
+		}
+		if (saveData.IsTutorialMultiLineFinished)
+		{
+			appInfo.AddTutorialHistory (TutorialType.MultiLine);
+		}
+		for (var i = 0; i < 10; i++)
+		{
+			for (var j = 0; j < 50; j++)
+			{
+				var clear = saveData.IsStageClear (i, j);
+				if(!clear) continue;
+				stageInfo.ClearStage (0, i, j);
+			}
+		}
+		
+		itemInfo.Save (false);
+		stageInfo.Save (false);
+		appInfo.Save (false);
+
+		UnityEngine.PlayerPrefs.Save ();
+	}
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Linq;
+using Main.Game;
+using UnityEngine;
+
+/// <summary>
+/// IAPの初回登録をする。シーンに一つ配置する
+/// </summary>
+public class IAPInitializer : MonoBehaviour
+{
+    private IAPItemMaster itemMaster;
+    private IAPManager manager;
+
+    public static bool EnebleErrorDialog;
+
+    public static IAPInitializer Instance { get; private set; }
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    // Use this for initialization
+    void Start()
+    {
+        manager = IAPManager.Instance;
+        itemMaster = manager.IAPItemMaster;
+
+        Initialize();
+    }
+
+    /// <summary>
+    /// 初期化する
+    /// </summary>
+    /// <param name="withErrorDialog">通信失敗ダイアログを表示するか</param>
+    public void Initialize(bool withErrorDialog = false)
+    {
+        EnebleErrorDialog = withErrorDialog;
+
+        if (manager.IsInitialized)
+        {
+            return;
+        }
+        manager.ClearAllEvents();
+        manager.OnIAPPurchased += OnIAPPurchased;
+        manager.OnIAPIncreaseItem += OnIapIncreaseItem;
+        manager.OnIAPInitialized += OnIapInitialized;
+        
+        if (Application.internetReachability == NetworkReachability.NotReachable)
+        {
+            // 通信エラーがでている（通信失敗ダイアログを表示する？）
+            if (EnebleErrorDialog)
+            {
+                SceneData.DialogManager.ShowNetworkErrorDialog();
+            }
+            return;
+        }
+        manager.InitializePurchasing();
+    }
+
+    void OnIapInitialized(bool success)
+    {
+        if (success == true)
+        {
+            // 二度目の呼び出し抑止
+            manager.OnIAPInitialized -= this.OnIapInitialized;
+            return;
+        }
+
+        if (EnebleErrorDialog)
+        {
+            SceneData.DialogManager.ShowIAPErrorDialog();
+        }
+    }
+
+    private static void OnIAPPurchased(string id, bool success)
+    {
+    }
+
+    /// <summary>
+    /// 課金アイテムを付与する
+    /// </summary>
+    /// <param name="id"></param>
+    /// <returns></returns>
+    bool OnIapIncreaseItem(string id)
+    {
+        Exception exception = null;
+        try
+        {
+            var itemelementToBuy = itemMaster.First(itemElement => id == itemElement.IdUnityIAP);
+
+            switch (itemelementToBuy.Category)
+            {
+                case IAPItemMaster.ItemElement.ItemCategory.UnLockLevel:
+                    IncreaseUnlock(itemelementToBuy);
+                    break;
+                case IAPItemMaster.ItemElement.ItemCategory.UnLockLuminous:
+                    IncreaseLuminousUnlock(itemelementToBuy);
+                    break;
+                case IAPItemMaster.ItemElement.ItemCategory.RemoveADs:
+                    IncreaseRemoveADs();
+                    break;
+                case IAPItemMaster.ItemElement.ItemCategory.Hint:
+                    IncreaseHint(itemelementToBuy);
+                    break;
+                case IAPItemMaster.ItemElement.ItemCategory.ItemPack:
+                    IncreaseCompletePack(itemelementToBuy);
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException();
+            }
+        }
+        catch (Exception e)
+        {
+            exception = e;
+        }
+
+        return exception == null;
+    }
+
+
+    private static void IncreaseHint(IAPItemMaster.ItemElement itemelementToBuy)
+    {
+        ItemPersistanceInfo.Instance.AddHintItem(itemelementToBuy.Extra);
+        ItemPersistanceInfo.Instance.Save(true);
+    }
+
+    private static void IncreaseUnlock(IAPItemMaster.ItemElement element)
+    {
+        const int LevelCount = 0;
+        ItemPersistanceInfo.Instance.AddLevelUnlockItem(LevelCount, element.Extra);
+        ItemPersistanceInfo.Instance.Save(true);
+    }
+
+    private static void IncreaseLuminousUnlock(IAPItemMaster.ItemElement element)
+    {
+        const int LevelCount = 1;
+        ItemPersistanceInfo.Instance.AddLevelUnlockItem(LevelCount, element.Extra);
+        ItemPersistanceInfo.Instance.Save(true);
+    }
+
+    private static void IncreaseCompletePack(IAPItemMaster.ItemElement element)
+    {
+        var instance = ItemPersistanceInfo.Instance;
+        instance.AddCompletePackItem();
+        if (element.HasRestoreReciept == false)
+        {
+            instance.AddHintItem(ItemPersistanceInfo.HintCountOfCompletePack);
+        }
+        instance.Save(true);
+        AdSwitcher.HideBanner();
+        AdSwitcher.HasRemoveAdsItem = true;
+    }
+
+    private static void IncreaseRemoveADs()
+    {
+        ItemPersistanceInfo.Instance.AddRemoveAdsItem();
+        ItemPersistanceInfo.Instance.Save(true);
+        AdSwitcher.HideBanner();
+        AdSwitcher.HasRemoveAdsItem = true;
+    }
+}

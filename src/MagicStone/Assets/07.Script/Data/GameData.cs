@@ -1,0 +1,8 @@
+using UnityEngine;
+using Main.Data;
+
+public class GameData : ScriptableObject
+{
+    [SerializeField]
+    public WorldInfo worldInfo;
+}

@@ -1,0 +1,28 @@
+using Main.Game.SceneData;
+
+using OneLine;
+
+public static class UpdateInfoManager
+{
+    public static void Execute()
+    {
+        var info = ApplicationPersistanceInfo.Instance;
+
+        if (info.UpdateInfoHistory.Count == 0)
+        {
+            info.AddUpdateHitory(Version.BundleVersion);
+            info.Save(false);
+        }
+        else if (info.HasUpdateHistory(Version.BundleVersion) == false)
+        {
+            info.AddUpdateHitory(Version.BundleVersion);
+            info.Save(false);
+
+            var itemPInfo = ItemPersistanceInfo.Instance;
+            itemPInfo.AddHintItem(5);
+            itemPInfo.Save(false);
+
+            DialogManager.ShowUpdateThanksDialog();
+        }
+    }
+}
