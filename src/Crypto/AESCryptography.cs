@@ -98,7 +98,12 @@ namespace Belravio
 							Decrypt,
 							CryptoStreamMode.Read))
 					{
-						cStream.Read(temp, startPos, temp.Length);
+						var length = 0;
+						int read;
+						while ((read = cStream.Read(temp, startPos + length, temp.Length - length)) > 0)
+						{
+							length += read;
+						}
 					}
 				}
 				return temp;

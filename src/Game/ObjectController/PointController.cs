@@ -59,7 +59,7 @@ namespace Main.Game
 		/// <summary>
 		/// アニメーションが終了した事を通知する
 		/// </summary>
-		public UniRx.IObservable<Unit> OnAnimationCompleteAsObservable()
+		public IObservable<Unit> OnAnimationCompleteAsObservable()
 		{
 			return onAnimationComplete;
 		}

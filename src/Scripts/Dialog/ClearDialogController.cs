@@ -1,3 +1,4 @@
+using System;
 using DG.Tweening;
 using System.Text;
 using UniRx;
@@ -144,7 +145,7 @@ public class ClearDialogController : MonoBehaviour
 		this.reviewButtonBg.color = this.onlyOneButtonColor;
 	}
 
-	public void SetDialogTextCode(int titleTextCode, int messageHeaderCode, int messageBodyCode)
+	public void SetDialogTextCode(int titleTextCode, int messageHeaderCode, int messageBodyCode = -1)
 	{
 		this.titleText.text = string.Format(TextData.Text(titleTextCode));
 		var itemInfo = ItemPersistanceInfo.Instance;

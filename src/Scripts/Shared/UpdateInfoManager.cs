@@ -1,4 +1,4 @@
-using Main.Game.SceneData;
+using Main.Game;
 
 using OneLine;
 
@@ -22,7 +22,7 @@ public static class UpdateInfoManager
             itemPInfo.AddHintItem(5);
             itemPInfo.Save(false);
 
-            DialogManager.ShowUpdateThanksDialog();
+            SceneData.DialogManager.ShowUpdateThanksDialog();
         }
     }
 }

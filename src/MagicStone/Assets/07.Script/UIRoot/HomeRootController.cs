@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Extensions;
 using RecommendApp;
 using UnityEngine;
 using UnityEngine.UI;

@@ -172,6 +172,6 @@ public class ShopRootController : MonoBehaviour
         go.transform.SetParent(effectLocator, false);
         var pointEffect = go.GetComponent<PointEffect>();
         pointEffect.Color = new Color(0.9f, 0.5f, 0.18f);
-        pointEffect.Play(3f, 1.4f, isDestroy: true);
+        pointEffect.Play(3f, 1.4f);
     }
 }

@@ -88,8 +88,8 @@ namespace Main.Game
             get
             {
                 return ItemPersistanceInfo.Instance.HasRemoveAdsItem || ItemPersistanceInfo.Instance.HasCompletePackItem
-                ? ResultDialogController.Type.HintAds
-                : ResultDialogController.Type.Default;
+                ? ResultDialogController.Type.NoAd
+                : ResultDialogController.Type.Ad;
             }
         }
 

@@ -2,7 +2,7 @@ using System.Collections;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Extensions;
+using Main.Game;
 
 public class DailyBonusButtonController : MonoBehaviour 
 {

@@ -1,0 +1,3 @@
+// The shop button that removes the ads.
+public class ShopRemoveAdsButton: ShopPricedItemButton {
+}

@@ -1,0 +1,12 @@
+// Graphic helpers: set the colour's alpha.
+using UnityEngine.UI;
+
+public static class GraphicExtensions
+{
+    public static void SetAlpha(this Graphic graphic, float alpha)
+    {
+        var color = graphic.color;
+        color.a = alpha;
+        graphic.color = color;
+    }
+}

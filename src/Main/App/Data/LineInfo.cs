@@ -1,0 +1,38 @@
+// A line of a stage (one-stroke figure): its kind and its two end points.
+using UnityEngine;
+using System;
+
+namespace Main.Data
+{
+	[Serializable]
+	public class LineInfo
+	{
+		public enum Type
+		{
+			Normal,
+			OneWay,
+			Twice,
+			Closed
+		}
+
+		public Type type;
+		public Vector2 beginPosition;
+		public Vector2 endPosition;
+
+		LineInfo ()
+		{
+		}
+
+		public LineInfo (Type _type, Vector2 _beginPosition, Vector2 _endPosition)
+		{
+			type = _type;
+			beginPosition = _beginPosition;
+			endPosition = _endPosition;
+		}
+
+		public override string ToString ()
+		{
+			return string.Format ("Type: {0}, Begin: {1}, End: {2}", type, beginPosition, endPosition);
+		}
+	}
+}
