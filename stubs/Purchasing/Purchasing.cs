@@ -173,6 +173,12 @@ namespace UnityEngine.Purchasing
         // The listener's OnInitialized follows on the next frame, with the products it was given.
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
+            if (StandInStore.TakeFailInitialize())
+            {
+                SdkCalls.Print("[IAP] initialize failed");
+                SdkCalls.NextFrame(() => listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable));
+                return;
+            }
             var products = builder.definitions.Select(definition => new Product(definition)).ToArray();
             var controller = new StandInStore(listener, new ProductCollection(products));
             SdkCalls.Print("[IAP] initialize " + products.Length + " products");
@@ -194,7 +200,22 @@ namespace UnityEngine.Purchasing
 
         static StandInStore()
         {
-            EngineLoop.OnReset += () => approveNext = false;
+            EngineLoop.OnReset += () => approveNext = failInitialize = false;
+        }
+
+        static bool failInitialize;
+
+        // Stand-in only: the next initialisation fails (the store is unavailable), as a device without billing answers.
+        public static void FailNextInitialize()
+        {
+            failInitialize = true;
+        }
+
+        internal static bool TakeFailInitialize()
+        {
+            var fail = failInitialize;
+            failInitialize = false;
+            return fail;
         }
 
         internal StandInStore(IStoreListener listener, ProductCollection products)

@@ -60,6 +60,7 @@ namespace Main.Common
             var candidates = new List<List<PointInfo>>();
             foreach (var line in currentRoute.lines)
             {
+                if (line.type == LineInfo.Type.Closed) continue;
                 // 次点が直前のpointだったらスキップ
                 if (2 <= route.Count && line.endPosition == route[route.Count - 2].position)
                 {

@@ -37,8 +37,8 @@ namespace Main.Game
 
         public void OnHomeButtonClick()
         {
-            SceneData.ChangeGameState(SceneData.GameState.Home);
             LogExitStage();
+            SceneData.ChangeGameState(SceneData.GameState.Home);
             Destroy(gameObject);
 
         }

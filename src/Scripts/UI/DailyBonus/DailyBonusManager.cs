@@ -135,7 +135,7 @@ public class DailyBonusManager : MonoBehaviour
         // サーバー時刻・ボーナス受領までの残り時間を更新する
         if (serverTimeSec != null)
         {
-            serverTimeSec = serverTimeSec - Time.fixedDeltaTime;
+            serverTimeSec = serverTimeSec + Time.fixedDeltaTime;
         }
 
         if (SecTimeUntilNextLoginBonus != null)
