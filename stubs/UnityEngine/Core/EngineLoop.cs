@@ -73,7 +73,6 @@ namespace UnityEngine
         {
             FrameCount++;
             now = FrameCount / 60.0;
-            Input.NextFrame();
             foreach (var mb in behaviours.ToArray())
             {
                 if (mb.onState && !mb.started && !mb.destroyed)

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's small services and assets (Debug, Application, Time, Input, attributes, audio, sprites, camera, canvas) (Unity engine; not rebuilt, plain working replacement).
 using System;
-using System.IO;
 using System.Linq;
 
 namespace UnityEngine
@@ -41,10 +40,8 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
         public static string version => "1.0";
         public static string bundleIdentifier => "com.example.oneline";
-        public static string persistentDataPath => Directory.GetCurrentDirectory();
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         // Requests are always attempted; without WEB_BASE_URL they fail and the game takes its offline paths.
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -57,17 +54,14 @@ namespace UnityEngine
         internal static bool inFixed;
 
         public static float time => (float)EngineLoop.now;
-        public static float unscaledTime => (float)EngineLoop.now;
         public static float realtimeSinceStartup => (float)EngineLoop.now;
         public static float deltaTime => inFixed ? fixedDeltaTime : (EngineLoop.FrameCount > 0 ? EngineLoop.FrameTime : 0f);
-        public static float unscaledDeltaTime => EngineLoop.FrameCount > 0 ? EngineLoop.FrameTime : 0f;
         public static float fixedDeltaTime => 0.02f;
-        public static int frameCount => EngineLoop.FrameCount;
     }
 
     public static partial class Input
     {
-        static bool pressed, wasPressed, down, up;
+        static bool pressed;
 
         public static Vector3 mousePosition { get; private set; }
 
@@ -79,19 +73,10 @@ namespace UnityEngine
         }
 
         public static bool GetMouseButton(int button) => button == 0 && pressed;
-        public static bool GetMouseButtonDown(int button) => button == 0 && down;
-        public static bool GetMouseButtonUp(int button) => button == 0 && up;
-
-        internal static void NextFrame()
-        {
-            down = pressed && !wasPressed;
-            up = !pressed && wasPressed;
-            wasPressed = pressed;
-        }
 
         internal static void Clear()
         {
-            pressed = wasPressed = down = up = false;
+            pressed = false;
             mousePosition = Vector3.zero;
         }
     }

@@ -41,11 +41,6 @@ namespace UnityEngine.Events
             runtimeCalls?.Remove(call);
         }
 
-        public void RemoveAllListeners()
-        {
-            runtimeCalls?.Clear();
-        }
-
         public void Invoke()
         {
             if (m_PersistentCalls != null)
