@@ -33,14 +33,11 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum SystemLanguage { English = 10, Japanese = 22, Unknown = 42 }
 
     public static class Application
     {
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static string version => "1.0";
         public static string bundleIdentifier => "com.example.oneline";
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         // Requests are always attempted; without WEB_BASE_URL they fail and the game takes its offline paths.

@@ -44,13 +44,6 @@ namespace UnityEngine
             }
         }
 
-        // Re-reads the file, then raises Updated.
-        public static void ForceUpdate()
-        {
-            values = null;
-            Updated?.Invoke();
-        }
-
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
 
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [SerializeField] private RectTransform m_Content;
-        [SerializeField] private RectTransform m_Viewport;
         [SerializeField] private bool m_Horizontal = true;
         [SerializeField] private bool m_Vertical = true;
 
@@ -19,7 +18,6 @@ namespace UnityEngine.UI
         private bool m_Dragging;
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 
@@ -35,7 +33,7 @@ namespace UnityEngine.UI
 
         private Vector2 HiddenSize()
         {
-            var view = m_Viewport != null ? m_Viewport : transform as RectTransform;
+            var view = transform as RectTransform;
             if (m_Content == null || view == null)
             {
                 return Vector2.zero;
