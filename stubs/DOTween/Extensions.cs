@@ -74,7 +74,7 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.ease = ease == Ease.Unset ? Ease.OutQuad : ease;
+            t.ease = ease;
             return t;
         }
 
@@ -111,18 +111,10 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        // Stops the tween (null or finished tweens are ignored); with complete it first jumps to the end and calls OnComplete.
+        // Stops the tween without completing it (null or finished tweens are ignored).
         public static void Kill(this Tween t, bool complete = false)
         {
-            if (t == null || !t.active)
-            {
-                return;
-            }
-            if (complete)
-            {
-                t.Complete();
-            }
-            else
+            if (t != null && t.active)
             {
                 Core.TweenManager.Remove(t);
             }

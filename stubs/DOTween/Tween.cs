@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, OutCirc, OutExpo }
+    public enum Ease { Linear, OutQuad, OutCubic, OutCirc, OutExpo }
 
     public delegate void TweenCallback();
 
@@ -65,11 +65,7 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * u * u;
-                case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: return 1f - u * u * u;
-                case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - 4f * u * u * u;
                 case Ease.OutCirc: return (float)Math.Sqrt(1f - u * u);
                 case Ease.OutExpo: return t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t);
                 default: return t * (2f - t);

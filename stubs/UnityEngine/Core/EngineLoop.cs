@@ -19,7 +19,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; protected set; }
-        public virtual float progress { get; protected set; }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -339,11 +338,6 @@ namespace UnityEngine
         {
             if (ReferenceEquals(obj, null) || obj.destroyed)
             {
-                return;
-            }
-            if (obj is Transform)
-            {
-                Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
                 return;
             }
             if (obj is GameObject go)

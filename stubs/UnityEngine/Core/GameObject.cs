@@ -68,10 +68,6 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(componentType))
             {
-                if (componentType == typeof(RectTransform) && !(transformField is RectTransform))
-                {
-                    MakeRect();
-                }
                 return transformField;
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
@@ -98,28 +94,6 @@ namespace UnityEngine
             {
                 EngineLoop.behaviours.Add(mb);
             }
-        }
-
-        void MakeRect()
-        {
-            var old = transformField;
-            var rt = new RectTransform();
-            rt.gameObject = this;
-            rt.CopyFrom(old);
-            rt.parentField = old.parentField;
-            rt.children.AddRange(old.children);
-            foreach (var child in rt.children)
-            {
-                child.parentField = rt;
-            }
-            if (old.parentField != null)
-            {
-                var list = old.parentField.children;
-                list[list.IndexOf(old)] = rt;
-            }
-            components[components.IndexOf(old)] = rt;
-            transformField = rt;
-            old.destroyed = true;
         }
 
         public Component GetComponent(Type type)
@@ -197,32 +171,9 @@ namespace UnityEngine
             }
         }
 
-        // Finds an active object by name, or by a path "a/b" (a leading "/" anchors it at a root).
-        public static GameObject Find(string name)
-        {
-            var parts = name.Split('/');
-            bool anchored = name.StartsWith("/", StringComparison.Ordinal);
-            var names = parts.Where(p => p.Length > 0).ToArray();
-            foreach (var go in EngineLoop.objects)
-            {
-                if (go.destroyed || !go.activeInHierarchy || names.Length == 0)
-                {
-                    continue;
-                }
-                var t = go.transformField;
-                int i = names.Length - 1;
-                while (i >= 0 && t != null && t.gameObject.name == names[i])
-                {
-                    t = t.parentField;
-                    i--;
-                }
-                if (i < 0 && (!anchored || t == null))
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
+        // Finds an active object by name.
+        public static GameObject Find(string name) =>
+            EngineLoop.objects.FirstOrDefault(go => !go.destroyed && go.activeInHierarchy && go.name == name);
 
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             EngineLoop.objects.Where(go => !go.destroyed && go.tag == tag && go.activeInHierarchy).ToArray();
@@ -338,7 +289,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentField;
         internal readonly List<Transform> children = new List<Transform>();
@@ -371,15 +322,10 @@ namespace UnityEngine
         // The x axis; setting it turns the transform about z (plain storage).
         public Vector3 right
         {
-            get => new Vector3(Mathf.Cos(angleZ * Mathf.Deg2Rad), Mathf.Sin(angleZ * Mathf.Deg2Rad), 0f);
             set => angleZ = Mathf.Atan2(value.y, value.x) * Mathf.Rad2Deg;
         }
 
-        public Transform parent
-        {
-            get => parentField;
-            set => SetParent(value, true);
-        }
+        public Transform parent => parentField;
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 
@@ -398,14 +344,6 @@ namespace UnityEngine
             if (ReferenceEquals(parent, parentField))
             {
                 return;
-            }
-            for (var t = parent; t != null; t = t.parentField)
-            {
-                if (ReferenceEquals(t, this))
-                {
-                    Debug.LogError("Cannot make a transform a child of itself.");
-                    return;
-                }
             }
             var world = position;
             parentField?.children.Remove(this);
@@ -426,22 +364,6 @@ namespace UnityEngine
 
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-
-        public Transform Find(string n)
-        {
-            var t = this;
-            foreach (var part in n.Split('/'))
-            {
-                t = t.children.FirstOrDefault(c => c.gameObject.name == part);
-                if (t == null)
-                {
-                    return null;
-                }
-            }
-            return t;
-        }
-
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
 
@@ -464,12 +386,6 @@ namespace UnityEngine
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchoredPosition
-        {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
 
         // Local rect around the pivot: from -pivot*size to (1-pivot)*size.
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);

@@ -11,30 +11,21 @@ namespace UnityEngine
         static void Write(string prefix, object message) => Console.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
 
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("[Warning] ", message);
-        public static void LogWarning(object message, Object context) => Write("[Warning] ", message);
         public static void LogError(object message) => Write("[Error] ", message);
-        public static void LogError(object message, Object context) => Write("[Error] ", message);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => Write("[Error] ", string.Format(format, args));
-        public static void LogException(Exception exception, Object context) => LogException(exception);
 
         public static void LogException(Exception exception)
         {
-            if (exception == null)
-            {
-                Write("[Exception] ", null);
-                return;
-            }
             string at = exception.StackTrace?.Split('\n').FirstOrDefault()?.Trim();
             Write("[Exception] ", exception.GetType().FullName + ": " + exception.Message + (at != null ? " (" + at + ")" : ""));
         }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, Japanese = 22, Unknown = 42 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+    public enum SystemLanguage { English = 10, Japanese = 22 }
 
     public static class Application
     {
@@ -125,7 +116,6 @@ namespace UnityEngine
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public sealed class SpriteRenderer : Component
@@ -141,32 +131,10 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        static Camera fallback;
-
-        // The first active camera the host made (tagged MainCamera first), else one plain default camera.
-        public static Camera main
-        {
-            get
-            {
-                Camera any = null;
-                foreach (var go in EngineLoop.objects)
-                {
-                    if (!go.destroyed && go.activeInHierarchy)
-                    {
-                        var c = go.GetComponent<Camera>();
-                        if (c != null && c.enabled)
-                        {
-                            if (go.tag == "MainCamera")
-                            {
-                                return c;
-                            }
-                            any = any ?? c;
-                        }
-                    }
-                }
-                return any ?? (fallback ?? (fallback = new Camera { name = "Main Camera" }));
-            }
-        }
+        // The active camera tagged MainCamera.
+        public static Camera main =>
+            EngineLoop.objects.Where(go => !go.destroyed && go.activeInHierarchy && go.tag == "MainCamera")
+                .Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c != null);
     }
 
     public sealed class Canvas : Behaviour

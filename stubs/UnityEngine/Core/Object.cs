@@ -64,11 +64,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, true);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, true);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays);
     }
 
@@ -79,19 +75,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool worldStays)
         {
-            if (original == null)
-            {
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            }
             var map = new Dictionary<Object, Object>();
-            if (!(original is GameObject) && !(original is Component))
-            {
-                var copy = (Object)Create(original.GetType());
-                map[original] = copy;
-                CopyFields(original, copy, map, 0);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             var srcRoot = original is Component oc ? oc.gameObject : (GameObject)original;
             var pairs = new List<Component>();
             var root = CloneTree(srcRoot, map, pairs);

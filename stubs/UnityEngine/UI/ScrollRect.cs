@@ -48,7 +48,7 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            var pos = m_Content.anchoredPosition;
+            var pos = m_Content.localPosition;
             if (hidden.x > 0)
             {
                 pos.x = -m_Normalized.x * hidden.x;
@@ -57,7 +57,7 @@ namespace UnityEngine.UI
             {
                 pos.y = (1 - m_Normalized.y) * hidden.y;
             }
-            m_Content.anchoredPosition = pos;
+            m_Content.localPosition = pos;
         }
 
         public virtual void OnInitializePotentialDrag(PointerEventData eventData)

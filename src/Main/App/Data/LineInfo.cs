@@ -19,20 +19,11 @@ namespace Main.Data
 		public Vector2 beginPosition;
 		public Vector2 endPosition;
 
-		LineInfo ()
-		{
-		}
-
 		public LineInfo (Type _type, Vector2 _beginPosition, Vector2 _endPosition)
 		{
 			type = _type;
 			beginPosition = _beginPosition;
 			endPosition = _endPosition;
-		}
-
-		public override string ToString ()
-		{
-			return string.Format ("Type: {0}, Begin: {1}, End: {2}", type, beginPosition, endPosition);
 		}
 	}
 }

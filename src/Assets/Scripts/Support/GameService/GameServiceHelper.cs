@@ -46,7 +46,7 @@ public class GameServiceHelper
     {
         Auth(success =>
         {
-            if (!success || world < 0 || world >= LeaderboardIds.Length)
+            if (!success)
             {
                 if (callback != null) callback(false);
                 return;
@@ -59,7 +59,6 @@ public class GameServiceHelper
     }
 
     // world: 0-based, area: 1-based; areaClearCount: clears of that level; totalClearCount: clears of the world.
-    // The callback gets true once every report went through.
     public void SubmitStageClearAchievement(int world, int area, int areaClearCount, int totalClearCount, Action<bool> callback)
     {
         Auth(success =>
@@ -70,24 +69,17 @@ public class GameServiceHelper
                 return;
             }
 
-            int pending = LevelMilestones.Length + TotalMilestones.Length;
-            bool allReported = true;
-            Action<bool> onReported = reported =>
-            {
-                allReported &= reported;
-                if (--pending == 0 && callback != null) callback(allReported);
-            };
-
             foreach (var milestone in LevelMilestones)
             {
                 var id = string.Format(LevelAchievementIdFormat, world + 1, area, milestone);
-                Social.ReportProgress(id, Progress(areaClearCount, milestone), onReported);
+                Social.ReportProgress(id, Progress(areaClearCount, milestone), null);
             }
             foreach (var milestone in TotalMilestones)
             {
                 var id = string.Format(TotalAchievementIdFormat, world + 1, milestone);
-                Social.ReportProgress(id, Progress(totalClearCount, milestone), onReported);
+                Social.ReportProgress(id, Progress(totalClearCount, milestone), null);
             }
+            if (callback != null) callback(true);
         });
     }
 

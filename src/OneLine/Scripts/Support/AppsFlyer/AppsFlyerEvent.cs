@@ -76,9 +76,4 @@ public class AppsFlyerEvent
     {
         return HashCode.Combine(eventName, day, clearCount);
     }
-
-    public override string ToString()
-    {
-        return eventName;
-    }
 }

@@ -1,4 +1,4 @@
-// Reads AppsFlyer's conversion data (a flat JSON object) into a dictionary of plain values.
+// Reads AppsFlyer's conversion data (a flat JSON object) into a dictionary: strings as strings, other values as their JSON text.
 using System.Collections.Generic;
 using System.Text.Json;
 
@@ -13,24 +13,10 @@ public static class AppsFlyerHelper
         {
             foreach (var property in document.RootElement.EnumerateObject())
             {
-                result[property.Name] = ToValue(property.Value);
+                var value = property.Value;
+                result[property.Name] = value.ValueKind == JsonValueKind.String ? value.GetString() : value.GetRawText();
             }
         }
         return result;
-    }
-
-    static object ToValue(JsonElement element)
-    {
-        switch (element.ValueKind)
-        {
-            case JsonValueKind.String: return element.GetString();
-            case JsonValueKind.Number:
-                long integer;
-                return element.TryGetInt64(out integer) ? (object)integer : element.GetDouble();
-            case JsonValueKind.True: return true;
-            case JsonValueKind.False: return false;
-            case JsonValueKind.Null: return null;
-            default: return element.GetRawText();
-        }
     }
 }
