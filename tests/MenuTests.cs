@@ -123,7 +123,7 @@ public class MenuTests
         var clears = StageClearPersistanceInfo.Instance;
         for (var level = 0; level < 10; level++)
         {
-            for (var stage = 0; stage < (level == 0 ? 8 : 2); stage++)
+            for (var stage = 0; stage < (level == 0 ? 50 : 2); stage++)
             {
                 clears.ClearStage(0, level, stage);
             }
@@ -141,7 +141,7 @@ public class MenuTests
         game.Run("click PrevButton", "wait 1");
         screen = game.Screen;
         Assert.Contains("Canvas/LevelSelectRoot/Title: BASIC", screen);
-        Assert.Contains("Canvas/LevelSelectRoot/ClearCount: 26/26", screen);
+        Assert.Contains("Canvas/LevelSelectRoot/ClearCount: 68/68", screen);
         Assert.Contains("Canvas/LevelSelectRoot/AllClearTrophy/Label: ALL CLEAR", screen);
         Assert.Contains("Canvas/LevelSelectRoot/NextButton [button]", screen);
         Assert.DoesNotContain("PrevButton", screen);
@@ -212,8 +212,8 @@ public class MenuTests
         game.Run("click BackButton", "click PrevButton", "wait 1", "click LEVEL 1");
         var screen = game.Screen;
         Assert.Contains("Canvas/StageSelectRoot/Title: LEVEL 1", screen);
-        Assert.Contains("Canvas/StageSelectRoot/Stages/Stage8 [button]", screen);
-        Assert.DoesNotContain("Stage9", screen);
+        Assert.Contains("Canvas/StageSelectRoot/Stages/Stage50 [button]", screen);
+        Assert.DoesNotContain("Stage51", screen);
 
         game.Run("click BackButton");
         Assert.Contains("Canvas/LevelSelectRoot/Title: BASIC", game.Screen);
@@ -232,8 +232,8 @@ public class MenuTests
         game.Run("click LEVEL 2", "click PurchaseButton", "wait 1");
 
         game = game.Restart().Run("click StartButton", "wait 1");
-        Assert.Contains("Canvas/LevelSelectRoot/ClearCount: 1/26", game.Screen);
-        Assert.Equal("★     1/8", LevelButton(game, "LEVEL 1"));
+        Assert.Contains("Canvas/LevelSelectRoot/ClearCount: 1/68", game.Screen);
+        Assert.Equal("★     1/50", LevelButton(game, "LEVEL 1"));
         Assert.Equal("★     0/2", LevelButton(game, "LEVEL 2"));
         game.Run("click LEVEL 1");
         Assert.Contains("Canvas/StageSelectRoot/Stages/Stage1: 1 ★", game.Screen);

@@ -1,11 +1,12 @@
 using System;
+using System.Linq;
 using Main.Game;
 using UnityEngine.Purchasing;
 using Xunit;
 
 public class PlayTests
 {
-    // The hint route of BASIC level 1's stages 1..8, as drag commands.
+    // The hint route of BASIC level 1's stages 1..7, as drag commands.
     static readonly string[] Route =
     {
         "drag -75,0 -75,150 75,-150 -75,0",
@@ -15,7 +16,6 @@ public class PlayTests
         "drag -75,75 -75,-75 75,-75 -75,75 75,75 -75,-75",
         "drag 150,-150 150,0 -150,0 150,300 150,0 -150,0 150,-300",
         "drag -75,150 75,-150 -75,-150 -75,150 75,0 75,-150",
-        "drag -75,75 225,-225 225,75 75,225 -225,75 -75,75 225,75 75,225",
     };
 
     // A fresh game (after the set-up of its saves) on the given stage of a level.
@@ -24,6 +24,12 @@ public class PlayTests
         var game = new Game();
         setUp?.Invoke();
         return game.Start().Run("click StartButton", "click OkButton", "click " + level, "click " + stage, "wait 1");
+    }
+
+    // The current stage's hint route, as a drag command.
+    static string HintRoute()
+    {
+        return "drag " + string.Join(" ", SceneData.StageInfo.hint.Select(p => FormattableString.Invariant($"{p.position.x},{p.position.y}")));
     }
 
     static void Clears(int world, int level, int count)
@@ -153,7 +159,7 @@ public class PlayTests
     [Fact]
     public void ResultDialogGoesOnToTheNextStageOrLevelSelectHomeShopAndShare()
     {
-        var game = Play("Stage8").Run(Route[7], "wait 3", "click NextButton", "wait 1");
+        var game = Play("Stage50").Run(HintRoute(), "wait 3", "click NextButton", "wait 1");
         Assert.Contains("Canvas/LevelSelectRoot/ClearCount", game.Screen);
 
         game.Run("click LEVEL 1", "click Stage1", "wait 1", "click OkButton", Route[0], "wait 3", "click ShareButton");

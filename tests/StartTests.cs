@@ -11,8 +11,8 @@ public class StartTests
         game.Run("click StartButton", "wait 1");
         var screen = game.Screen;
         Assert.Contains("Canvas/LevelSelectRoot/Title: BASIC", screen);
-        Assert.Contains("Canvas/LevelSelectRoot/ClearCount: 0/26", screen);
+        Assert.Contains("Canvas/LevelSelectRoot/ClearCount: 0/68", screen);
         Assert.Contains("LEVEL 10", screen);
-        Assert.Contains("★     0/8", screen);
+        Assert.Contains("★     0/50", screen);
     }
 }

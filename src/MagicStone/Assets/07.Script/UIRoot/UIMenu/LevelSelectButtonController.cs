@@ -62,7 +62,7 @@ namespace Main.Game
 			{
 				trophyImage.gameObject.SetActive(false);
 				clearCountText.text = "★     " + stageClearPersistanceInfo.ClearCountOfLevel (worldNumber, areaNumber) + "/" +
-				                      SceneData.WorldInfo.areas [areaNumber].stages.Count;
+				                      (worldNumber == 0 ? SceneData.WorldInfo : SceneData.World2Info).areas [areaNumber].stages.Count;
 			}
 		}
 

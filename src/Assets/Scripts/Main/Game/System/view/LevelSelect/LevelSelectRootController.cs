@@ -41,7 +41,7 @@ namespace Main.Game {
 
             var world = SceneData.WorldInfo;
             world1StageCounts = world.areas.SelectMany(area => area.stages).Count();
-            world2StageCounts = world.areas.SelectMany(area => area.stages).Count();
+            world2StageCounts = SceneData.World2Info.areas.SelectMany(area => area.stages).Count();
             UpdateHeader(0);// ワールド情報更新
 
             nextButton.OnClickAsObservable().Subscribe(_ => {
