@@ -41,10 +41,22 @@ public class Host
                 }
                 break;
             case "drag":
-                Drag(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(ParsePoint).ToArray());
+                var points = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(ParsePoint).ToArray();
+                if (points.Length == 0 || points.Contains(null))
+                {
+                    output.WriteLine("drag needs positions X,Y: " + arg);
+                    break;
+                }
+                Drag(points.Select(point => point.Value).ToArray());
                 break;
             case "wait":
-                EngineLoop.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                float seconds;
+                if (!TryNumber(arg, out seconds))
+                {
+                    output.WriteLine("wait needs a number of seconds: " + arg);
+                    break;
+                }
+                EngineLoop.Run(seconds);
                 break;
             case "pause":
             case "resume":
@@ -65,10 +77,16 @@ public class Host
         PlayerPrefs.Save();
     }
 
-    static Vector2 ParsePoint(string text)
+    static Vector2? ParsePoint(string text)
     {
         var xy = text.Split(',');
-        return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+        float x, y;
+        return xy.Length == 2 && TryNumber(xy[0], out x) && TryNumber(xy[1], out y) ? new Vector2(x, y) : (Vector2?)null;
+    }
+
+    static bool TryNumber(string text, out float value)
+    {
+        return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
     }
 
     static string Number(float value)

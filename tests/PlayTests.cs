@@ -176,6 +176,14 @@ public class PlayTests
     }
 
     [Fact]
+    public void NextWhileSomeClearParticlesAreGoneStillFliesEachParticleOnceOnTheNextClear()
+    {
+        Play("Stage1").Run("click OkButton", Route[0], "wait 4", "click NextButton", "wait 1", Route[1], "wait 3");
+        var particles = Particle2DFactory.Instance.transform;
+        Assert.Equal(48, Enumerable.Range(0, particles.childCount).Count(i => particles.GetChild(i).gameObject.activeSelf));
+    }
+
+    [Fact]
     public void ClearingStagesOneToSevenShowsTheHintPointReviewAndVideoChanceDialogsAndInterstitialsFromTheThird()
     {
         var game = Play("Stage1").Run("click OkButton");

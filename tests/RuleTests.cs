@@ -197,6 +197,8 @@ public class RuleTests
         };
         Assert.All(others, other => Assert.False(((IEquatable<PointInfoList>)other).Equals(figure)));
         Assert.False(same.Equals(null));
+        // one-way lines from (-1,0) and from (-2,0) sum to the same hash
+        Assert.False(((IEquatable<PointInfoList>)new PointInfoList(Points(L(O, -1, 0, 0, 1)))).Equals(new PointInfoList(Points(L(O, -2, 0, 0, 1)))));
     }
 
     [Fact]
@@ -299,6 +301,7 @@ public class RuleTests
         app.Save(true);
         var file = File.ReadAllText(game.PrefsPath);
         Assert.DoesNotContain("Singleton", file);
+        Assert.Equal(new byte[] { 1, 2, 3 }, Belravio.AesCryptography.Decrypt(Belravio.AesCryptography.Encrypt(new byte[] { 1, 2, 3 }, "key", "iv"), "key", "iv"));
         Assert.DoesNotContain("hintItemCount", file);
 
         new Game(game.PrefsPath);

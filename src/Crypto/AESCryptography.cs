@@ -104,6 +104,7 @@ namespace Belravio
 						{
 							length += read;
 						}
+						Array.Resize(ref temp, length);
 					}
 				}
 				return temp;

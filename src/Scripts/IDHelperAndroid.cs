@@ -12,7 +12,9 @@ public static class IDHelperAndroid {
 	}
 
 	public static string IMEI() {
-		AndroidJavaObject telephonyManager = new AndroidJavaObject("android.telephony.TelephonyManager");
+		AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaObject telephonyManager = currentActivity.Call<AndroidJavaObject>("getSystemService", "phone");
 		string imei = telephonyManager.Call<string>("getDeviceId");
 		return imei;
 	}

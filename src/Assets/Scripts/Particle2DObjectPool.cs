@@ -23,6 +23,6 @@ public class Particle2DObjectPool : ObjectPool<Particle2D> {
     }
 
     public void ReturnAll() {
-        particleList.ForEach(base.Return);
+        particleList.FindAll(particle => particle.gameObject.activeSelf).ForEach(base.Return);
     }
 }

@@ -255,6 +255,13 @@ namespace UnityEngine
             return EngineLoop.Start(this, routine);
         }
 
+        // Starts the coroutine method of that name on this behaviour.
+        public Coroutine StartCoroutine(string methodName)
+        {
+            var method = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            return StartCoroutine((IEnumerator)method.Invoke(this, null));
+        }
+
         public void StopCoroutine(Coroutine routine) => routine?.Stop();
 
         public void StopCoroutine(IEnumerator routine)

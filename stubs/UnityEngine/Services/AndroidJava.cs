@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.AndroidJavaObject / AndroidJavaClass (Unity's Java bridge; not rebuilt): a device that answers
-// android_id and the device id from env ANDROID_ID and ANDROID_IMEI; other calls give a bare object or the default.
+// android_id and the device id from env ANDROID_ID and ANDROID_IMEI; the TelephonyManager comes only from
+// getSystemService("phone") (constructing one throws, as Java has no public constructor for it); other calls give a
+// bare object or the default.
 using System;
 
 namespace UnityEngine
@@ -8,7 +10,17 @@ namespace UnityEngine
     {
         private readonly string className;
 
-        public AndroidJavaObject(string className, params object[] args)
+        private const string TelephonyManager = "android.telephony.TelephonyManager";
+
+        public AndroidJavaObject(string className, params object[] args) : this(className)
+        {
+            if (className == TelephonyManager)
+            {
+                throw new InvalidOperationException("java.lang.NoSuchMethodError: no public constructor in " + className);
+            }
+        }
+
+        private AndroidJavaObject(string className)
         {
             this.className = className;
         }
@@ -27,14 +39,14 @@ namespace UnityEngine
         {
             if (typeof(T) == typeof(AndroidJavaObject))
             {
-                return (T)(object)new AndroidJavaObject(className + "." + member);
+                return (T)(object)new AndroidJavaObject(member == "getSystemService" && "phone".Equals(args[0]) ? TelephonyManager : className + "." + member);
             }
             string answer = null;
             if (className == "android.provider.Settings$Secure" && member == "getString" && args.Length > 1 && "android_id".Equals(args[1]))
             {
                 answer = Environment.GetEnvironmentVariable("ANDROID_ID");
             }
-            else if (className == "android.telephony.TelephonyManager" && member == "getDeviceId")
+            else if (className == TelephonyManager && member == "getDeviceId")
             {
                 answer = Environment.GetEnvironmentVariable("ANDROID_IMEI");
             }

@@ -66,6 +66,7 @@ public class ServerTimeManager : MonoBehaviour
     //----------- コルーチン -------------//
     private void StartSyncTime()
     {
+        StopSyncTime();
         syncCoroutine = StartCoroutine(SyncServerTimeSec(OnSyncSuccess, OnSyncFail));
     }
 
@@ -92,7 +93,7 @@ public class ServerTimeManager : MonoBehaviour
                 continue;
             }
 
-            var request = UnityWebRequest.Get(HttpNPTServerUrl);
+            using var request = UnityWebRequest.Get(HttpNPTServerUrl);
             yield return request.Send();
 
             string dateHeader;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Linq;
 
 namespace Main.Data
 {
@@ -56,10 +57,14 @@ namespace Main.Data
 			if (other == null) {
 				return false;
 			}
-			if (other.GetHashCode () == GetHashCode ()) {
-				return true;
+			if (other.GetHashCode () != GetHashCode ()) {
+				return false;
 			}
-			return false;
+			Func<PointInfoList, IEnumerable<(LineInfo.Type, float, float, float, float)>> lines = list => list.points.SelectMany (info => info.lines)
+				.Where (line => line.type != LineInfo.Type.Closed)
+				.Select (line => (line.type, line.beginPosition.x, line.beginPosition.y, line.endPosition.x, line.endPosition.y))
+				.OrderBy (key => key);
+			return lines (this).SequenceEqual (lines (other));
 		}
 	}
 }

@@ -120,6 +120,11 @@ public class DailyBonusManager : MonoBehaviour
         InitOrRemoteSettingsUpdated();
     }
 
+    void OnDestroy()
+    {
+        RemoteSettings.Updated -= InitOrRemoteSettingsUpdated;
+    }
+
     private void InitOrRemoteSettingsUpdated()
     {
         int remoteIntervalValue = RemoteSettings.GetInt(RemoteSettingKeytIntervalTime, DefaultIntervalSecTimeToEnableBonus);
@@ -177,6 +182,7 @@ public class DailyBonusManager : MonoBehaviour
 
     private void StartSyncTime()
     {
+        StopSyncTime();
         syncCoroutine = StartCoroutine(SyncServerTimeSec(OnSyncSuccess, OnSyncFail));
     }
 
@@ -232,7 +238,7 @@ public class DailyBonusManager : MonoBehaviour
             string dateHeader = string.Empty;
             Exception exception = null;
 
-            var request = UnityWebRequest.Get(HttpNPTServerUrl);
+            using var request = UnityWebRequest.Get(HttpNPTServerUrl);
             yield return request.Send();
 
             if (!request.isError && request.responseCode == 200)

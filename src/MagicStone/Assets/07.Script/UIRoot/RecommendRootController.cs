@@ -57,7 +57,7 @@ public class RecommendRootController : MonoBehaviour
     private IEnumerator FetchJsonDateLoop()
     {
         if (Application.internetReachability == NetworkReachability.NotReachable) yield break;
-        var www = UnityWebRequest.Get(JsonUrl);
+        using var www = UnityWebRequest.Get(JsonUrl);
         yield return www.Send();
         string jsonString;
 

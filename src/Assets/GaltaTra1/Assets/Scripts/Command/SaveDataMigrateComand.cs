@@ -34,7 +34,7 @@ public static class SaveDataMigrateCommand
 		var soundEnable = saveData.soundOnFlag;
 		appInfo.SoundEnable = soundEnable;
 		var storeReview = saveData.reviewFlag;
-		appInfo.StoreReviewDone = true;
+		appInfo.StoreReviewDone = storeReview;
 		if (saveData.IsTutorialNormalFinished)
 		{
 			appInfo.AddTutorialHistory (TutorialType.Normal);

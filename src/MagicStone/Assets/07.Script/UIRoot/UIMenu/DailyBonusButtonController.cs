@@ -47,7 +47,7 @@ public class DailyBonusButtonController : MonoBehaviour
 
 	private void OnEnable()
 	{
-		StartCoroutine(RepeatAnimate());
+		StartCoroutine("RepeatAnimate");
 	}
 
 	private void OnDisable()

@@ -75,6 +75,7 @@ public class SnapScrollRect: ScrollRect {
 			CurrentPageIndex = nextIndex;
 			// ページが変わったことを通知する
 			pageIndexChangeObservable.OnNext(nextIndex);
+			prevIndex = nextIndex;
 		}
 	}
     
