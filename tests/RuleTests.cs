@@ -301,8 +301,8 @@ public class RuleTests
         app.Save(true);
         var file = File.ReadAllText(game.PrefsPath);
         Assert.DoesNotContain("Singleton", file);
-        Assert.Equal(new byte[] { 1, 2, 3 }, Belravio.AesCryptography.Decrypt(Belravio.AesCryptography.Encrypt(new byte[] { 1, 2, 3 }, "key", "iv"), "key", "iv"));
         Assert.DoesNotContain("hintItemCount", file);
+        Assert.Equal(new byte[] { 1, 2, 3 }, Belravio.AesCryptography.Decrypt(Belravio.AesCryptography.Encrypt(new byte[] { 1, 2, 3 }, "key", "iv"), "key", "iv"));
 
         new Game(game.PrefsPath);
         Assert.NotSame(clears, StageClearPersistanceInfo.Instance);
