@@ -94,6 +94,12 @@ public class PlayTests
         game.Run("drag -150,225 150,75 150,-225", "click ResetButton", "wait 1");
         Assert.DoesNotContain("drawn 1", game.Screen);
         Assert.Contains("[GA] stage reset_stage 1-1-2", game.Log.ToString());
+
+        // Clearing the order adjuster takes the lines it was given off the board.
+        var line = SceneData.GameRootController.lineControllers[0].gameObject;
+        SceneData.GameRootController.GetComponent<OrderAdjuster>().Clear();
+        game.Run("wait 0.1");
+        Assert.True(line == null);
     }
 
     [Fact]

@@ -36,7 +36,7 @@ public class OrderAdjuster : MonoBehaviour {
 	public void Clear() {
 		reOrderdList.ForEach(Destroy);
 		reOrderdList.Clear();
-		drawObjectList.ForEach(Destroy);
+		drawObjectList.ForEach(line => Destroy(line.gameObject));
 		drawObjectList.Clear();
 		depth = 0;
 	}
