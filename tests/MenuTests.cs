@@ -103,7 +103,7 @@ public class MenuTests
         Assert.DoesNotContain("Thank You for Updating!", game.Screen);
 
         game = new Game();
-        ApplicationPersistanceInfo.Instance.AddUpdateHitory("0.9.0");
+        ApplicationPersistanceInfo.Instance.AddUpdateHistory("0.9.0");
         ApplicationPersistanceInfo.Instance.Save();
         game.Start();
         Assert.Contains("InfoDialog(Clone)/Title: Thank You for Updating!", game.Screen);

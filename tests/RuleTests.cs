@@ -254,7 +254,7 @@ public class RuleTests
         new Game(game.PrefsPath);
         var back = MetricsPersistanceInfo.Instance;
         Assert.NotSame(metrics, back);
-        Assert.Equal(boot.ToUnixTimeSec(), back.FitstBootUnixTimeSec);
+        Assert.Equal(boot.ToUnixTimeSec(), back.FirstBootUnixTimeSec);
         Assert.Equal(2, back.StageClearCountOfDay(1));
         Assert.Equal(1, back.UseHintCountOfDay(2));
         Assert.Equal("adnet", back.ConversionValue());
@@ -270,7 +270,7 @@ public class RuleTests
         TimerFlag.Register("gift", 100);
         Assert.True(TimerFlag.IsRegistered("gift"));
         Assert.True(TimerFlag.IsConsumable("gift", 0));
-        TimerFlag.Comsume("gift", 1000);
+        TimerFlag.Consume("gift", 1000);
         TimerFlag.Register("gift", 100);
         Assert.False(TimerFlag.IsConsumable("gift", 1099));
         Assert.True(TimerFlag.IsConsumable("gift", 1100));
@@ -297,7 +297,7 @@ public class RuleTests
         var app = ApplicationPersistanceInfo.Instance;
         app.SoundEnable = false;
         app.AddTutorialHistory(TutorialType.OneWay);
-        app.AddUpdateHitory("2.0");
+        app.AddUpdateHistory("2.0");
         app.Save(true);
         var file = File.ReadAllText(game.PrefsPath);
         Assert.DoesNotContain("Singleton", file);
@@ -354,7 +354,7 @@ public class RuleTests
         old.AddClearInfo(3, 49);
         old.soundOnFlag = false;
         old.IsTutorialOneWayFinished = true;
-        old.UpdatInfoHistory.Add("1.2");
+        old.UpdateInfoHistory.Add("1.2");
         old.Save();
 
         new Game(game.PrefsPath);

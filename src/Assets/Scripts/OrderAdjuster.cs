@@ -11,14 +11,14 @@ public class OrderAdjuster : MonoBehaviour {
 	[SerializeField]
 	private Transform ArrowRoot;
 
-	private Dictionary<string, Transform> prderMap;
+	private Dictionary<string, Transform> orderMap;
 	private int depth;
 
 	private readonly List<LineController> drawObjectList = new List<LineController>();
-	private readonly List<GameObject> reOrderdList = new List<GameObject>();
+	private readonly List<GameObject> reorderedList = new List<GameObject>();
 
 	private void Awake() {
-		prderMap = new Dictionary<string, Transform>()
+		orderMap = new Dictionary<string, Transform>()
 		{
 			{"Arrow", ArrowRoot},
 		};
@@ -34,8 +34,8 @@ public class OrderAdjuster : MonoBehaviour {
 	}
 
 	public void Clear() {
-		reOrderdList.ForEach(Destroy);
-		reOrderdList.Clear();
+		reorderedList.ForEach(Destroy);
+		reorderedList.Clear();
 		drawObjectList.ForEach(line => Destroy(line.gameObject));
 		drawObjectList.Clear();
 		depth = 0;
@@ -45,7 +45,7 @@ public class OrderAdjuster : MonoBehaviour {
 	/// tagName の GameObject を parent の子供に移す
 	/// </summary>
 	public void OrderAll() {
-		foreach (var item in prderMap) {
+		foreach (var item in orderMap) {
 			Order(item.Key, item.Value);
 		}
 	}
@@ -53,7 +53,7 @@ public class OrderAdjuster : MonoBehaviour {
 	public void Order(string tagName, Transform parent) {
 		var list = GameObject.FindGameObjectsWithTag(tagName);
 		foreach (var item in list) {
-			reOrderdList.Add(item.gameObject);
+			reorderedList.Add(item.gameObject);
 			item.transform.SetParent(parent, true);
 		}
 	}

@@ -57,7 +57,7 @@ public class Particle2D : MonoBehaviour {
         transform.localScale *= value;
     }
 
-    private void MultiVerocity(float value) {
+    private void MultiVelocity(float value) {
         rigidbody.velocity *= value;
     }
 

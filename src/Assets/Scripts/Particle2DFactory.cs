@@ -63,12 +63,12 @@ public class Particle2DFactory : MonoBehaviour {
     /// <summary>
     /// パーティクル１個を生成
     /// </summary>
-    public Particle2D Create(float x = 0f, float y = 0f, float xnoize = 0.2f, float ynoise = 0.2f) {
+    public Particle2D Create(float x = 0f, float y = 0f, float xnoise = 0.2f, float ynoise = 0.2f) {
         var particle = particle2DObjectPool.Rent();
         particle.Alpha = 1;
 
         particle.transform.SetParent(transform, false);
-        particle.Position(x + Random.Range(-xnoize, xnoize), y + Random.Range(-ynoise, ynoise));
+        particle.Position(x + Random.Range(-xnoise, xnoise), y + Random.Range(-ynoise, ynoise));
         particle.Scale = Random.Range(1f, 1.2f);
         particle.Velocity(Random.Range(0, 359), Random.Range(3f, 6f));
         particle.LifeTimeFrame = Random.Range(50, 80);        

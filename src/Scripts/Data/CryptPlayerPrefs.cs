@@ -198,11 +198,11 @@ namespace Belravio
 			var paddedValue = new float[value.Length + 1];
 			System.Array.Copy(value, 0, paddedValue, 1, value.Length);
 			paddedValue[0] = value.Length;
-			byte[] intBytes = new byte[paddedValue.Length * 4];
-			System.Buffer.BlockCopy(paddedValue, 0, intBytes, 0, intBytes.Length);
+			byte[] floatBytes = new byte[paddedValue.Length * 4];
+			System.Buffer.BlockCopy(paddedValue, 0, floatBytes, 0, floatBytes.Length);
 			
 			// 暗号化
-			byte[] encryptedBytes = AesCryptography.Encrypt(intBytes,CryptKey,CryptIV);
+			byte[] encryptedBytes = AesCryptography.Encrypt(floatBytes,CryptKey,CryptIV);
 			
 			// byte型配列 => 文字列(BASE64)に変換
 			string encryptedBase64 = System.Convert.ToBase64String(encryptedBytes);

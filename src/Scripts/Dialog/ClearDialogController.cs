@@ -72,7 +72,7 @@ public class ClearDialogController : MonoBehaviour
 
 	void Start()
 	{
-		this.OnCanelButtonClickAsObservable()
+		this.OnCancelButtonClickAsObservable()
 			.Subscribe(_ =>
 			{
 				this.Hide();
@@ -95,7 +95,7 @@ public class ClearDialogController : MonoBehaviour
 			});
 	}
 
-	public IObservable<Unit> OnCanelButtonClickAsObservable()
+	public IObservable<Unit> OnCancelButtonClickAsObservable()
 	{
 		return this.cancelButton.OnClickAsObservable();
 	}

@@ -10,12 +10,12 @@ public static class UpdateInfoManager
 
         if (info.UpdateInfoHistory.Count == 0)
         {
-            info.AddUpdateHitory(Version.BundleVersion);
+            info.AddUpdateHistory(Version.BundleVersion);
             info.Save(false);
         }
         else if (info.HasUpdateHistory(Version.BundleVersion) == false)
         {
-            info.AddUpdateHitory(Version.BundleVersion);
+            info.AddUpdateHistory(Version.BundleVersion);
             info.Save(false);
 
             var itemPInfo = ItemPersistanceInfo.Instance;

@@ -14,21 +14,21 @@ public static class SaveDataMigrateCommand
 		{
 			itemInfo.AddRemoveAdsItem ();
 		}
-		var isAreaUnlockInfos = saveData.areaUnlockInfo;
-		for (var i = 0; i < isAreaUnlockInfos.Length; i++)
+		var areaUnlockInfo = saveData.areaUnlockInfo;
+		for (var i = 0; i < areaUnlockInfo.Length; i++)
 		{
-			if (isAreaUnlockInfos [i])
+			if (areaUnlockInfo [i])
 			{
 				stageInfo.UnlockLevel (0, i);
 			}
 		}
-		var updatInfos = saveData.UpdatInfoHistory;
-		if (saveData.UpdatInfoHistory.Count > 0)
+		var updateInfos = saveData.UpdateInfoHistory;
+		if (saveData.UpdateInfoHistory.Count > 0)
 		{
-			for (var i = 0; i < updatInfos.Count; i++)
+			for (var i = 0; i < updateInfos.Count; i++)
 			{
-				var version = updatInfos [i];
-				appInfo.AddUpdateHitory (version);
+				var version = updateInfos [i];
+				appInfo.AddUpdateHistory (version);
 			}
 		}
 		var soundEnable = saveData.soundOnFlag;

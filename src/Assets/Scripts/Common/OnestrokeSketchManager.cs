@@ -56,9 +56,9 @@ namespace Main.Common
 
         private static List<PointInfo> GetRoute(List<PointInfo> allPoints, List<LineInfo> allLines, int routeCount, List<PointInfo> route)
         {
-            var currentRoute = route[route.Count - 1];
+            var currentPoint = route[route.Count - 1];
             var candidates = new List<List<PointInfo>>();
-            foreach (var line in currentRoute.lines)
+            foreach (var line in currentPoint.lines)
             {
                 if (line.type == LineInfo.Type.Closed) continue;
                 // 次点が直前のpointだったらスキップ
@@ -96,26 +96,26 @@ namespace Main.Common
                     }
                 }
 
-                var cadidate = PointManager.CopyPoints(route);
+                var candidate = PointManager.CopyPoints(route);
                 foreach (var point in allPoints)
                 {
                     if (point.position == line.endPosition)
                     {
-                        cadidate.Add(point);
+                        candidate.Add(point);
                         break;
                     }
                 }
-                candidates.Add(cadidate);
+                candidates.Add(candidate);
             }
 
-            foreach (var cadidate in candidates)
+            foreach (var candidate in candidates)
             {
-                if (routeCount == cadidate.Count)
+                if (routeCount == candidate.Count)
                 {
-                    return cadidate;
+                    return candidate;
                 }
 
-                var path = GetRoute(allPoints, allLines, routeCount, cadidate);
+                var path = GetRoute(allPoints, allLines, routeCount, candidate);
                 if (path == null)
                 {
                     continue;

@@ -9,7 +9,7 @@ using UnityEngine.Networking;
 /// </summary>
 public class ServerTimeManager : MonoBehaviour
 {
-    private static readonly string HttpNPTServerUrl = "https://time.example/1line/servertime";
+    private static readonly string HttpNTPServerUrl = "https://time.example/1line/servertime";
     private readonly WaitForSeconds WaitForRetrySeconds = new WaitForSeconds(3f);
 
     public enum State
@@ -93,7 +93,7 @@ public class ServerTimeManager : MonoBehaviour
                 continue;
             }
 
-            using var request = UnityWebRequest.Get(HttpNPTServerUrl);
+            using var request = UnityWebRequest.Get(HttpNTPServerUrl);
             yield return request.Send();
 
             string dateHeader;

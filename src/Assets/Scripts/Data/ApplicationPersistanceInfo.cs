@@ -120,7 +120,7 @@ public class ApplicationPersistanceInfo
         return updateInfoHistory.Contains(version);
     }
 
-    public void AddUpdateHitory(string version)
+    public void AddUpdateHistory(string version)
     {
         if (HasUpdateHistory(version)) return;
 

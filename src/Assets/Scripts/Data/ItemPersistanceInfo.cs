@@ -88,7 +88,7 @@ public class ItemPersistanceInfo
 
     public static readonly int DefaultHintCount = 10;
     public static readonly int HintCountOfCompletePack = 50;
-    static readonly int HintCountOfPenaly = 15;
+    static readonly int HintCountOfPenalty = 15;
     static readonly int HintCountOfUpdate = 5;
     static readonly string SaveKey = "ItemPersistanceInfo.Singleton";
 
@@ -210,7 +210,7 @@ public class ItemPersistanceInfo
         hintItemCount = saveDataHintItemCount;
     }
 
-    public void MigareUnlockItem()
+    public void MigrateUnlockItem()
     {
         for (int i = 0; i < levelUnlockItem.Length; i++)
         {

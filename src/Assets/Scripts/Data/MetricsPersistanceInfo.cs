@@ -38,8 +38,8 @@ public class MetricsPersistanceInfo
 
 	List<AppsFlyerEvent> recordSet = new List<AppsFlyerEvent> ();
 
-	double fitstBootUnixTimeSec = -1;
-	public double FitstBootUnixTimeSec { get { return fitstBootUnixTimeSec; } }
+	double firstBootUnixTimeSec = -1;
+	public double FirstBootUnixTimeSec { get { return firstBootUnixTimeSec; } }
 
 	List<StageTrackingRecord> stageStartRecordList = new List<StageTrackingRecord> ();
 	List<StageTrackingRecord> stageClearRecordList = new List<StageTrackingRecord> ();
@@ -54,7 +54,7 @@ public class MetricsPersistanceInfo
 			if (instance == null) {
 				try {
 					Memento memento = PlayerPrefsSerializer.GetData<Memento> (SerializerSaveKey);
-					instance = memento.RestoreFromMement ();
+					instance = memento.RestoreFromMemento ();
 				} catch (Exception) {
 				} finally {
 					if (instance == null) {
@@ -68,7 +68,7 @@ public class MetricsPersistanceInfo
 
 	public void Save ()
 	{
-		Memento memento = Memento.CreateMement (this);
+		Memento memento = Memento.CreateMemento (this);
 		PlayerPrefsSerializer.SetData<Memento> (SerializerSaveKey, memento);
 	}
 
@@ -87,8 +87,8 @@ public class MetricsPersistanceInfo
 
 	public void SaveFirstBootTimeIfNotExist (DateTime utcNow)
 	{
-		if (FitstBootUnixTimeSec < 0) {
-			fitstBootUnixTimeSec = utcNow.ToUnixTimeSec ();
+		if (FirstBootUnixTimeSec < 0) {
+			firstBootUnixTimeSec = utcNow.ToUnixTimeSec ();
 			Save ();
 		}
 	}
@@ -167,7 +167,7 @@ public class MetricsPersistanceInfo
 	{
 		double nowInSec = utcNow.ToUnixTimeSec ();
 
-		double diffInSec = nowInSec - FitstBootUnixTimeSec;
+		double diffInSec = nowInSec - FirstBootUnixTimeSec;
 		if (diffInSec < 0)
 			return 0;
 		
@@ -220,7 +220,7 @@ public class MetricsPersistanceInfo
 	public void AddBootDayCount ()
 	{
 		TimeSpan oneDay = new TimeSpan (days: 1, hours: 0, minutes: 0, seconds: 0);
-		fitstBootUnixTimeSec -= oneDay.TotalSeconds;
+		firstBootUnixTimeSec -= oneDay.TotalSeconds;
 	}
 
 	[Serializable]
@@ -236,25 +236,25 @@ public class MetricsPersistanceInfo
 		public List<StageTrackingRecord> stageClearRecordList;
 		public List<StageTrackingRecord> useHintRecordList;
 
-		public static Memento CreateMement (MetricsPersistanceInfo info)
+		public static Memento CreateMemento (MetricsPersistanceInfo info)
 		{
 			return new Memento () {
 				appsFlyerMediaSource = info.appsFlyerMediaSource,
 				appsFlyerStatus = info.appsFlyerStatus,
 				recordSet = info.recordSet,
-				fitstBootUnixTimeSec = info.fitstBootUnixTimeSec,
+				fitstBootUnixTimeSec = info.firstBootUnixTimeSec,
 				stageStartRecordList = info.stageStartRecordList,
 				stageClearRecordList = info.stageClearRecordList,
 				useHintRecordList = info.useHintRecordList
 			};
 		}
 
-		public MetricsPersistanceInfo RestoreFromMement ()
+		public MetricsPersistanceInfo RestoreFromMemento ()
 		{
 			return new MetricsPersistanceInfo () {
 				appsFlyerMediaSource = appsFlyerMediaSource,
 				appsFlyerStatus = appsFlyerStatus,
-				fitstBootUnixTimeSec = fitstBootUnixTimeSec,
+				firstBootUnixTimeSec = fitstBootUnixTimeSec,
 				recordSet = recordSet,
 				stageStartRecordList = stageStartRecordList,
 				stageClearRecordList = stageClearRecordList,

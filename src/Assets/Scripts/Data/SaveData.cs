@@ -8,7 +8,7 @@ namespace Main.Data
     [Serializable]
     public class SaveData
     {
-        private static readonly int HintCountOfPenaly = 15;
+        private static readonly int HintCountOfPenalty = 15;
         private static readonly int HintCountOfUpdate = 5;
 
         private static SaveData instance;
@@ -77,7 +77,7 @@ namespace Main.Data
             set { this.nextClickCount = value; }
         }
 
-        public List<string> UpdatInfoHistory
+        public List<string> UpdateInfoHistory
         {
             get
             {
@@ -266,25 +266,25 @@ namespace Main.Data
 
         public bool HasUpdateHistory()
         {
-            return this.UpdatInfoHistory.Contains(OneLine.Version.BundleVersion);
+            return this.UpdateInfoHistory.Contains(OneLine.Version.BundleVersion);
         }
 
-        public void AddUpdateHitory()
+        public void AddUpdateHistory()
         {
-            this.UpdatInfoHistory.Add(OneLine.Version.BundleVersion);
+            this.UpdateInfoHistory.Add(OneLine.Version.BundleVersion);
             this.Save();
         }
 
         [System.Diagnostics.Conditional("UNITY_EDITOR")]
-        public void AddUpdateHitory(string version)
+        public void AddUpdateHistory(string version)
         {
-            this.UpdatInfoHistory.Add(version);
+            this.UpdateInfoHistory.Add(version);
             this.Save();
         }
 
         public void AddPenaltyBonus()
         {
-            this.AddHintItem(HintCountOfPenaly);
+            this.AddHintItem(HintCountOfPenalty);
         }
 
         public void AddUpdateBonus()

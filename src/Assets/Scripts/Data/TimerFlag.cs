@@ -72,7 +72,7 @@ public static class TimerFlag
         return flag.consumedSec < 0 || flag.consumedSec + flag.intervalSec <= nowSec;
     }
 
-    public static void Comsume(string key, double nowSec)
+    public static void Consume(string key, double nowSec)
     {
         var flag = Find(key);
         if (flag == null) return;

@@ -32,16 +32,16 @@ namespace Main.Data
         public StageInfo FirstStageOfOneWay()
         {
             var firstStage = this.areas.SelectMany(areaInfo => areaInfo.stages)
-                .FirstOrDefault(stageInfo => stageInfo.lines.Any(linInfo => linInfo.type == LineInfo.Type.OneWay));
+                .FirstOrDefault(stageInfo => stageInfo.lines.Any(lineInfo => lineInfo.type == LineInfo.Type.OneWay));
 
             return firstStage;
         }
 
-        public StageInfo FirstStageOfMulitiLine()
+        public StageInfo FirstStageOfMultiLine()
         {
             var firstStage =
                 this.areas.SelectMany(areaInfo => areaInfo.stages)
-                    .FirstOrDefault(stageInfo => stageInfo.lines.Any(linInfo => linInfo.type == LineInfo.Type.Twice));
+                    .FirstOrDefault(stageInfo => stageInfo.lines.Any(lineInfo => lineInfo.type == LineInfo.Type.Twice));
 
             return firstStage;
         }

@@ -62,8 +62,8 @@ namespace Main.Game
                 }
                 case LineInfo.Type.OneWay:
                 {
-                    var aimX = (pointInfo.position == lineInfo.beginPosition) ? lineInfo.endPosition : lineInfo.beginPosition;
-                    var aimLine = pointInfo.GetLine(aimX);
+                    var aimPosition = (pointInfo.position == lineInfo.beginPosition) ? lineInfo.endPosition : lineInfo.beginPosition;
+                    var aimLine = pointInfo.GetLine(aimPosition);
                     if (aimLine.type == LineInfo.Type.Closed)
                         return false;
                     if (1 <= drawLineCount)

@@ -54,7 +54,7 @@ namespace Main.Game
                     ShowBasic(levelNumber, itemElement);
                     break;
                 case 1:
-                    ShowLuminouse(levelNumber, itemElement);
+                    ShowLuminous(levelNumber, itemElement);
                     break;
             }
         }
@@ -81,7 +81,7 @@ namespace Main.Game
             cancelText.text = TextData.Text(206);
         }
 
-        private void ShowLuminouse(int areaNumber, IAPItemMaster.ItemElement itemElement)
+        private void ShowLuminous(int areaNumber, IAPItemMaster.ItemElement itemElement)
         {
             purchaseButton.ApplyLevelColor(SceneData.ColorData.GetAreaColor(1, areaNumber));
             SetReviewButton(worldNumber, areaNumber);
@@ -100,21 +100,21 @@ namespace Main.Game
             // Android時は常にfalse
             if (!IsIOS)
             {
-                SetReviewButtonvisible(false);
+                SetReviewButtonVisible(false);
                 return;
             }
             
             // Level2でない
             if (worldNumber != 0 || areaNumber != 1)
             {
-                SetReviewButtonvisible(false);
+                SetReviewButtonVisible(false);
                 return;
             }
             
             // Reviewのインセンティブが不要
             if (!SceneData.EnableIncentiveReview)
             {
-                SetReviewButtonvisible(false);
+                SetReviewButtonVisible(false);
                 return;
             }
                         
@@ -173,7 +173,7 @@ namespace Main.Game
         }
 
 
-        private void SetReviewButtonvisible(bool visible)
+        private void SetReviewButtonVisible(bool visible)
         {
             spacer.SetActive(!visible);
             reviewButton.SetActive(visible);

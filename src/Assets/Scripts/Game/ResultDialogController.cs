@@ -26,7 +26,7 @@ public class ResultDialogController : MonoBehaviour {
 
     public Type DialogType { get; set; }
     
-    public event Action OnShowComplte;
+    public event Action OnShowComplete;
     public event Action OnNext;
     public event Action OnWillHide;
 
@@ -102,8 +102,8 @@ public class ResultDialogController : MonoBehaviour {
         showAnimationComplete = false;
         RectTransform.DOLocalMoveY(0, Duration).SetEase(Ease.OutExpo).SetDelay(0.2f).OnComplete(() =>
         {
-            if(OnShowComplte != null)
-                OnShowComplte();
+            if(OnShowComplete != null)
+                OnShowComplete();
             showAnimationComplete = true;
         });
         congrat.transform.DOPunchScale(Vector3.one, 0.2f, 1).SetDelay(0.7f);

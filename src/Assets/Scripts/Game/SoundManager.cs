@@ -35,7 +35,7 @@ namespace Main.Game
                     break;
                 case BGMType.Game:
                     {
-                        audioClip = set.GetRandomMainBgm();
+                        audioClip = set.GetRandomGameBgm();
                     }
                     break;
                 case BGMType.Clear:
@@ -147,7 +147,7 @@ namespace Main.Game
             public AudioClip MainBgmAudioClip;
             public List<AudioClip> GameBgmAudioClipList;
 
-            public AudioClip GetRandomMainBgm()
+            public AudioClip GetRandomGameBgm()
             {
                 return GameBgmAudioClipList.Random();
             }

@@ -195,9 +195,9 @@ public static class StageFinishCommand {
             return;
         
         // Lightiseまでなので１つ低い
-        var luminouseLimit = Constants.MaxLevelNumberLuminous - 1;
+        var luminousLimit = Constants.MaxLevelNumberLuminous - 1;
         
-        if(worldNumber == 1 && nextAreaNumber > luminouseLimit)
+        if(worldNumber == 1 && nextAreaNumber > luminousLimit)
             return;
 
         if (!PersistanceInfoHelper.CanPlayLevel(worldNumber, nextAreaNumber))
@@ -207,9 +207,9 @@ public static class StageFinishCommand {
         }
     }
 
-    private static int ClearCount(int worldNember, int areaNumber)
+    private static int ClearCount(int worldNumber, int areaNumber)
     {
-        return StageClearPersistanceInfo.Instance.ClearCountOfLevel(worldNember, areaNumber);
+        return StageClearPersistanceInfo.Instance.ClearCountOfLevel(worldNumber, areaNumber);
     }
 
     private static bool IsClearCount(int worldNumber, int areaNumber, int count)

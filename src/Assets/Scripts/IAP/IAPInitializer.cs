@@ -11,7 +11,7 @@ public class IAPInitializer : MonoBehaviour
     private IAPItemMaster itemMaster;
     private IAPManager manager;
 
-    public static bool EnebleErrorDialog;
+    public static bool EnableErrorDialog;
 
     public static IAPInitializer Instance { get; private set; }
 
@@ -35,7 +35,7 @@ public class IAPInitializer : MonoBehaviour
     /// <param name="withErrorDialog">通信失敗ダイアログを表示するか</param>
     public void Initialize(bool withErrorDialog = false)
     {
-        EnebleErrorDialog = withErrorDialog;
+        EnableErrorDialog = withErrorDialog;
 
         if (manager.IsInitialized)
         {
@@ -49,7 +49,7 @@ public class IAPInitializer : MonoBehaviour
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             // 通信エラーがでている（通信失敗ダイアログを表示する？）
-            if (EnebleErrorDialog)
+            if (EnableErrorDialog)
             {
                 SceneData.DialogManager.ShowNetworkErrorDialog();
             }
@@ -67,7 +67,7 @@ public class IAPInitializer : MonoBehaviour
             return;
         }
 
-        if (EnebleErrorDialog)
+        if (EnableErrorDialog)
         {
             SceneData.DialogManager.ShowIAPErrorDialog();
         }
@@ -87,24 +87,24 @@ public class IAPInitializer : MonoBehaviour
         Exception exception = null;
         try
         {
-            var itemelementToBuy = itemMaster.First(itemElement => id == itemElement.IdUnityIAP);
+            var itemElementToBuy = itemMaster.First(itemElement => id == itemElement.IdUnityIAP);
 
-            switch (itemelementToBuy.Category)
+            switch (itemElementToBuy.Category)
             {
                 case IAPItemMaster.ItemElement.ItemCategory.UnLockLevel:
-                    IncreaseUnlock(itemelementToBuy);
+                    IncreaseUnlock(itemElementToBuy);
                     break;
                 case IAPItemMaster.ItemElement.ItemCategory.UnLockLuminous:
-                    IncreaseLuminousUnlock(itemelementToBuy);
+                    IncreaseLuminousUnlock(itemElementToBuy);
                     break;
                 case IAPItemMaster.ItemElement.ItemCategory.RemoveADs:
                     IncreaseRemoveADs();
                     break;
                 case IAPItemMaster.ItemElement.ItemCategory.Hint:
-                    IncreaseHint(itemelementToBuy);
+                    IncreaseHint(itemElementToBuy);
                     break;
                 case IAPItemMaster.ItemElement.ItemCategory.ItemPack:
-                    IncreaseCompletePack(itemelementToBuy);
+                    IncreaseCompletePack(itemElementToBuy);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -119,23 +119,23 @@ public class IAPInitializer : MonoBehaviour
     }
 
 
-    private static void IncreaseHint(IAPItemMaster.ItemElement itemelementToBuy)
+    private static void IncreaseHint(IAPItemMaster.ItemElement itemElementToBuy)
     {
-        ItemPersistanceInfo.Instance.AddHintItem(itemelementToBuy.Extra);
+        ItemPersistanceInfo.Instance.AddHintItem(itemElementToBuy.Extra);
         ItemPersistanceInfo.Instance.Save(true);
     }
 
     private static void IncreaseUnlock(IAPItemMaster.ItemElement element)
     {
-        const int LevelCount = 0;
-        ItemPersistanceInfo.Instance.AddLevelUnlockItem(LevelCount, element.Extra);
+        const int WorldNumber = 0;
+        ItemPersistanceInfo.Instance.AddLevelUnlockItem(WorldNumber, element.Extra);
         ItemPersistanceInfo.Instance.Save(true);
     }
 
     private static void IncreaseLuminousUnlock(IAPItemMaster.ItemElement element)
     {
-        const int LevelCount = 1;
-        ItemPersistanceInfo.Instance.AddLevelUnlockItem(LevelCount, element.Extra);
+        const int WorldNumber = 1;
+        ItemPersistanceInfo.Instance.AddLevelUnlockItem(WorldNumber, element.Extra);
         ItemPersistanceInfo.Instance.Save(true);
     }
 

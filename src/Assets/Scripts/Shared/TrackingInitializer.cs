@@ -4,37 +4,37 @@ using UnityEngine;
 
 public class TrackingInitializer : MonoBehaviour
 {
-    static readonly string AppsFlayerDevKey = "YOUR_APPSFLYER_DEV_KEY";
+    static readonly string AppsFlyerDevKey = "YOUR_APPSFLYER_DEV_KEY";
 
     static readonly string AppleAppID = "YOUR_APPLE_APP_ID";
 
     static readonly string AndroidPackageName = "com.example.app";
 
-    static readonly string AndoridGCMSenderId = "YOUR_GCM_SENDER_ID";
+    static readonly string AndroidGCMSenderId = "YOUR_GCM_SENDER_ID";
 
     private bool tokenSent = false;
 
-    private bool appsFlyerInitialize = false;
+    private bool appsFlyerInitialized = false;
 
     private IEnumerator Start()
     {
-        AppsFlyer.setAppsFlyerKey (AppsFlayerDevKey);
+        AppsFlyer.setAppsFlyerKey (AppsFlyerDevKey);
 
         AppsFlyer.setIsDebug (UnityEngine.Debug.isDebugBuild);
 
         try
         {
             AppsFlyer.setAppID(AndroidPackageName);
-            AppsFlyer.init(AppsFlayerDevKey);
+            AppsFlyer.init(AppsFlyerDevKey);
             AppsFlyer.loadConversionData("AppsFlyerTrackerCallbacks");
-            AppsFlyer.setGCMProjectNumber(AndoridGCMSenderId);
+            AppsFlyer.setGCMProjectNumber(AndroidGCMSenderId);
         }
         catch (Exception e)
         {
             GAWrapper.LogException(e.StackTrace, false);
         }
 
-        appsFlyerInitialize = true;
+        appsFlyerInitialized = true;
 
         TrackMetricsDayEvent(DateTime.UtcNow);
 
@@ -47,7 +47,7 @@ public class TrackingInitializer : MonoBehaviour
     {
         if (!pauseStatus)
         {
-            if (appsFlyerInitialize)
+            if (appsFlyerInitialized)
             {
                 var utcNow = DateTime.UtcNow;
 

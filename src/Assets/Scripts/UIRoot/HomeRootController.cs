@@ -28,9 +28,9 @@ namespace Main.Game
 
         private void Awake()
         {
-            var isHaptikFeedbackSupported = Haptic.HapticPlugin.IsSupported();
-            defaultFooter.SetActive(!isHaptikFeedbackSupported);
-            hapticFeedbackFooter.SetActive(isHaptikFeedbackSupported);
+            var isHapticFeedbackSupported = Haptic.HapticPlugin.IsSupported();
+            defaultFooter.SetActive(!isHapticFeedbackSupported);
+            hapticFeedbackFooter.SetActive(isHapticFeedbackSupported);
         }
 
         private void Start()

@@ -51,10 +51,10 @@ public class RecommendRootController : MonoBehaviour
 
     private void FetchJsonData()
     {
-        StartCoroutine(FetchJsonDateLoop());
+        StartCoroutine(FetchJsonDataLoop());
     }
     
-    private IEnumerator FetchJsonDateLoop()
+    private IEnumerator FetchJsonDataLoop()
     {
         if (Application.internetReachability == NetworkReachability.NotReachable) yield break;
         using var www = UnityWebRequest.Get(JsonUrl);

@@ -55,7 +55,7 @@ public class ShopRootController : MonoBehaviour
     private void OnHintItemCountChange(bool increase)
     {
         UpdateHintCount();
-        PlayPointEffetct();
+        PlayPointEffect();
     }
 
     private void UpdateHintCount()
@@ -112,7 +112,7 @@ public class ShopRootController : MonoBehaviour
             info.AddHintItem(1);
             info.Save();
             SceneData.DialogManager.ShowHintGetDialog(ItemPersistanceInfo.Instance.HintItemCount, null);
-            PlayPointEffetct();
+            PlayPointEffect();
             GAWrapper.LogShopEvent(GAWrapper.FakeProductIdHint1, GAWrapper.ShopLabel.success);
         });
         
@@ -166,7 +166,7 @@ public class ShopRootController : MonoBehaviour
         }
     }
 
-    private void PlayPointEffetct()
+    private void PlayPointEffect()
     {
         var go = SceneData.PointEffect();
         go.transform.SetParent(effectLocator, false);

@@ -43,7 +43,7 @@ public class PointEffect : MonoBehaviour
     /// <summary>
     /// アニメーションが終了した事を通知する
     /// </summary>
-    public IObservable<Unit> OnAnimationComplteAsObservable()
+    public IObservable<Unit> OnAnimationCompleteAsObservable()
     {
 	    return onAnimationComplete;
     }

@@ -16,7 +16,7 @@ public class DailyBonusManager : MonoBehaviour
         Wait,
     }
 
-    private static readonly string HttpNPTServerUrl = "https://storage.example/1line/servertime";
+    private static readonly string HttpNTPServerUrl = "https://storage.example/1line/servertime";
 
     /// <summary>
     /// データ保存に使用するキー
@@ -26,8 +26,8 @@ public class DailyBonusManager : MonoBehaviour
 
     // 初期値
     private static readonly int DefaultIntervalSecTimeToEnableBonus = 86400;
-    private static readonly string RemoteSettingKeytIntervalTime = "SecTimeToEnableBonus";
-    public static readonly string SaveKeytIntervalTime = "1line.dailybonus.SecTimeToEnableBonus";
+    private static readonly string RemoteSettingKeyIntervalTime = "SecTimeToEnableBonus";
+    public static readonly string SaveKeyIntervalTime = "1line.dailybonus.SecTimeToEnableBonus";
 
     // チェックアウト時刻からボーナスを受け取れるようになるまでの時間
     private int intervalSecTimeToEnableBonus = DefaultIntervalSecTimeToEnableBonus;
@@ -127,12 +127,12 @@ public class DailyBonusManager : MonoBehaviour
 
     private void InitOrRemoteSettingsUpdated()
     {
-        int remoteIntervalValue = RemoteSettings.GetInt(RemoteSettingKeytIntervalTime, DefaultIntervalSecTimeToEnableBonus);
+        int remoteIntervalValue = RemoteSettings.GetInt(RemoteSettingKeyIntervalTime, DefaultIntervalSecTimeToEnableBonus);
         if (remoteIntervalValue != 0)
         {
-            PlayerPrefs.SetInt(SaveKeytIntervalTime, remoteIntervalValue);
+            PlayerPrefs.SetInt(SaveKeyIntervalTime, remoteIntervalValue);
         }
-        intervalSecTimeToEnableBonus = PlayerPrefs.GetInt(SaveKeytIntervalTime, DefaultIntervalSecTimeToEnableBonus);
+        intervalSecTimeToEnableBonus = PlayerPrefs.GetInt(SaveKeyIntervalTime, DefaultIntervalSecTimeToEnableBonus);
     }
 
     void FixedUpdate()
@@ -172,7 +172,7 @@ public class DailyBonusManager : MonoBehaviour
             {
                 CurrentState = DailyBonusManager.State.None;
                 StartCoroutine(SyncServerTimeSec(
-                    SyncAtChekcout,
+                    SyncAtCheckout,
                     () =>
                     {
                     }));
@@ -238,7 +238,7 @@ public class DailyBonusManager : MonoBehaviour
             string dateHeader = string.Empty;
             Exception exception = null;
 
-            using var request = UnityWebRequest.Get(HttpNPTServerUrl);
+            using var request = UnityWebRequest.Get(HttpNTPServerUrl);
             yield return request.Send();
 
             if (!request.isError && request.responseCode == 200)
@@ -296,7 +296,7 @@ public class DailyBonusManager : MonoBehaviour
             PlayerPrefHelper.SetBool(SaveKeyIsSyncing, true);
 
             StartCoroutine(SyncServerTimeSec(
-                SyncAtChekcout,
+                SyncAtCheckout,
                 () =>
                 {
                 }));
@@ -306,7 +306,7 @@ public class DailyBonusManager : MonoBehaviour
         }
     }
 
-    private void SyncAtChekcout(double timeSec)
+    private void SyncAtCheckout(double timeSec)
     {
         serverTimeSec = timeSec;
         PersistenceCheckoutTimeSec(serverTimeSec.Value);

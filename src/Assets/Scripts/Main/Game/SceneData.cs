@@ -209,7 +209,7 @@ namespace Main.Game
             var canvas = this.GetComponent<Canvas>();
             canvas.worldCamera = Camera.main;
             FirstStageOfOneWay = this.worldInfo.FirstStageOfOneWay();
-            FirstStageOfMultiLine = this.worldInfo.FirstStageOfMulitiLine();
+            FirstStageOfMultiLine = this.worldInfo.FirstStageOfMultiLine();
         }
 
         private void Start()
@@ -251,11 +251,11 @@ namespace Main.Game
 
             if (nextState == GameState.Shop || nextState == GameState.LevelSelect || nextState == GameState.Result)
             {
-                IAPInitializer.EnebleErrorDialog = true;
+                IAPInitializer.EnableErrorDialog = true;
             }
             else
             {
-                IAPInitializer.EnebleErrorDialog = false;
+                IAPInitializer.EnableErrorDialog = false;
             }
 
             if (nextState == GameState.Home)

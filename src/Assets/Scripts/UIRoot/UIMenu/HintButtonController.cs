@@ -11,12 +11,12 @@ namespace Main.Game
 		[SerializeField]
 		private Button button;
 		public Text hintCountText;
-		private bool eneble;
+		private bool enable;
 		private ItemPersistanceInfo itemPersistanceInfo;
 
 		private void Start()
 		{
-			eneble = true;
+			enable = true;
 			itemPersistanceInfo = ItemPersistanceInfo.Instance;
 			itemPersistanceInfo.OnHintItemCountChange += OnHintItemCountChange;
 			hintCountText.text = itemPersistanceInfo.HintItemCount.ToString();
@@ -34,13 +34,13 @@ namespace Main.Game
 
 		public void OnClick()
 		{
-			if(!eneble) return;
+			if(!enable) return;
 			if (SceneData.GameRootController.ClearFlag) return;
 			SoundManager.Instance.PlaySE (SoundManager.SEType.Select);
-			eneble = false;
+			enable = false;
 			
 			Observable.Timer(TimeSpan.FromSeconds(1))
-				.Subscribe(_ => { eneble = true;});
+				.Subscribe(_ => { enable = true;});
 			
             var limitHint = 3 * SceneData.GameRootController.UseHintCount;
 

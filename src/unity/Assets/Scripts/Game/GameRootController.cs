@@ -118,12 +118,12 @@ namespace Main.Game
         {
             basicHeader.OnPauseClickAsObservable().Subscribe(_ =>
             {
-                OnPasueClick();
+                OnPauseClick();
             });
 
             luminousHeader.OnPauseClickAsObservable().Subscribe(_ =>
             {
-                OnPasueClick();
+                OnPauseClick();
             });
 
             headerRect = basicHeader.Rect;
@@ -221,7 +221,7 @@ namespace Main.Game
             SceneData.ColorData.Reset();
 
             var worldNumber = SceneData.Instance.WorldNumber;
-            var areNumber = SceneData.AreaNumber;
+            var areaNumber = SceneData.AreaNumber;
             var stageNumber = SceneData.StageNumber;
             var colorData = SceneData.ColorData;
 
@@ -230,8 +230,8 @@ namespace Main.Game
                 basicHeader.SetActive(true);
                 luminousHeader.SetActive(false);
 
-                basicHeader.Set(areNumber, stageNumber);
-                basicHeader.SetBgColor(colorData.GetAreaColor(worldNumber, areNumber));
+                basicHeader.Set(areaNumber, stageNumber);
+                basicHeader.SetBgColor(colorData.GetAreaColor(worldNumber, areaNumber));
                 headerRect = basicHeader.Rect;
             }
             else
@@ -239,13 +239,13 @@ namespace Main.Game
                 basicHeader.SetActive(false);
                 luminousHeader.SetActive(true);
 
-                luminousHeader.Set(areNumber, stageNumber);
+                luminousHeader.Set(areaNumber, stageNumber);
                 var stgClearPI = StageClearPersistanceInfo.Instance;
-                luminousHeader.SetClear(stgClearPI.IsClearStage(worldNumber, areNumber, stageNumber));
+                luminousHeader.SetClear(stgClearPI.IsClearStage(worldNumber, areaNumber, stageNumber));
                 headerRect = luminousHeader.Rect;
             }
 
-            this.buttonsBGImage.color = colorData.GetAreaColor(worldNumber, areNumber);
+            this.buttonsBGImage.color = colorData.GetAreaColor(worldNumber, areaNumber);
             this.currentStageInfo = SceneData.StageInfo;
             this.drawLineImage.color = colorData.GetDrawLineColor();
             this.currentPoint.Color = colorData.GetPointColor();
@@ -304,17 +304,17 @@ namespace Main.Game
 
                 foreach (PointController pointControl in pointControllers)
                 {
-                    var pointPos = pointControl.pointInfo;
-                    if (pointPos.position == script.lineInfo.beginPosition)
+                    var pointInfo = pointControl.pointInfo;
+                    if (pointInfo.position == script.lineInfo.beginPosition)
                     {
-                        var connectPoint = pointPos.GetLine(script.lineInfo.endPosition);
-                        if (connectPoint == null) continue;
+                        var connectedLine = pointInfo.GetLine(script.lineInfo.endPosition);
+                        if (connectedLine == null) continue;
                         pointControl.lineControllers.Add(script);
                     }
-                    else if (pointPos.position == script.lineInfo.endPosition)
+                    else if (pointInfo.position == script.lineInfo.endPosition)
                     {
-                        var connectPoint = pointPos.GetLine(script.lineInfo.beginPosition);
-                        if (connectPoint == null) continue;
+                        var connectedLine = pointInfo.GetLine(script.lineInfo.beginPosition);
+                        if (connectedLine == null) continue;
                         pointControl.lineControllers.Add(script);
                     }
                 }
@@ -754,11 +754,11 @@ namespace Main.Game
             resultDialogController = SceneData.DialogManager.CreateResultDialog(this.DialogTypeByRemoveAds);
             if (resultDialogType == ClearDialogController.ClearDialogType.None)
             {
-                resultDialogController.OnShowComplte += OnResultDialogShowComplete;
+                resultDialogController.OnShowComplete += OnResultDialogShowComplete;
             }
             else
             {
-                resultDialogController.OnShowComplte += OnResultDialogShowCompleteWithClearDialog;
+                resultDialogController.OnShowComplete += OnResultDialogShowCompleteWithClearDialog;
                 resultDialogController.Interactable(false);
             }
             resultDialogController.OnNext += FinishProcessOnResultDialogNext;
@@ -815,7 +815,7 @@ namespace Main.Game
                     {
                         Review();
                     });
-                    clearDialog.OnCanelButtonClickAsObservable().Subscribe(_ =>
+                    clearDialog.OnCancelButtonClickAsObservable().Subscribe(_ =>
                     {
                         OnCloseAllDialog();
                     });
@@ -828,7 +828,7 @@ namespace Main.Game
                         Review();
                         GAWrapper.LogDialogEvent(GAWrapper.DialogEventAction.next_level_open, GAWrapper.DialogEventLabel.tap);
                     });
-                    clearDialog.OnCanelButtonClickAsObservable().Subscribe(_ =>
+                    clearDialog.OnCancelButtonClickAsObservable().Subscribe(_ =>
                     {
                         OnCloseAllDialog();
                     });
@@ -841,7 +841,7 @@ namespace Main.Game
                         Review();
                         GAWrapper.LogDialogEvent(GAWrapper.DialogEventAction.level2_unlock_chance, GAWrapper.DialogEventLabel.tap);
                     });
-                    clearDialog.OnCanelButtonClickAsObservable().Subscribe(_ =>
+                    clearDialog.OnCancelButtonClickAsObservable().Subscribe(_ =>
                     {
                         OnCloseAllDialog();
                     });
@@ -855,7 +855,7 @@ namespace Main.Game
                         clearDialog.Hide();
                         GAWrapper.LogDialogEvent(GAWrapper.DialogEventAction.request, GAWrapper.DialogEventLabel.tap);
                     });
-                    clearDialog.OnCanelButtonClickAsObservable().Subscribe(_ =>
+                    clearDialog.OnCancelButtonClickAsObservable().Subscribe(_ =>
                     {
                         OnCloseAllDialog();
                     });
@@ -887,7 +887,7 @@ namespace Main.Game
                     {
                         ShowVideoHint();
                     });
-                    clearDialog.OnCanelButtonClickAsObservable().Subscribe(_ =>
+                    clearDialog.OnCancelButtonClickAsObservable().Subscribe(_ =>
                     {
                         OnCloseAllDialog();
                     });
@@ -1035,7 +1035,7 @@ namespace Main.Game
             effectObj.transform.localPosition = target.localPosition;
             pointEffect.Play(size, duration, withHintSE);
 
-            return pointEffect.OnAnimationComplteAsObservable();
+            return pointEffect.OnAnimationCompleteAsObservable();
         }
 
         public void OnBackClick()
@@ -1050,7 +1050,7 @@ namespace Main.Game
                             , SceneData.StageNumber + 1);
         }
 
-        public void OnPasueClick()
+        public void OnPauseClick()
         {
             SceneData.DialogManager.ShowPauseDialog(PastTimeSec());
         }
@@ -1111,8 +1111,8 @@ namespace Main.Game
                 return;
             }
             PointController lastRoute = playerRoute[playerRoute.Count - 1];
-            PointController beforLastRoute = playerRoute[playerRoute.Count - 2];
-            LineController line = beforLastRoute.GetLineController(lastRoute.pointInfo.position);
+            PointController beforeLastRoute = playerRoute[playerRoute.Count - 2];
+            LineController line = beforeLastRoute.GetLineController(lastRoute.pointInfo.position);
 
             if (line == null)
             {

@@ -19,19 +19,19 @@ public class MultiColumnScrollView : MonoBehaviour {
 
     private readonly List<LevelSelectButtonController> buttonList = new List<LevelSelectButtonController>();
 
-    public LevelSelectButtonController AddElement(int columun) {
-        var nextPage = Instantiate(cellPrefab);
-        var parentContentTran = nestedScrollRectsContents[columun];
-        nextPage.transform.SetParent(parentContentTran, false);
-        var controller = nextPage.GetComponent<LevelSelectButtonController>();
+    public LevelSelectButtonController AddElement(int column) {
+        var cell = Instantiate(cellPrefab);
+        var parentContentTran = nestedScrollRectsContents[column];
+        cell.transform.SetParent(parentContentTran, false);
+        var controller = cell.GetComponent<LevelSelectButtonController>();
         buttonList.Add(controller);
         return controller;
     }
 
-    public void AddEndElement(int columun) {
-        var nextPage = Instantiate(commingSoonCellPrefab);
-        var parentContentTran = nestedScrollRectsContents[columun];
-        nextPage.transform.SetParent(parentContentTran, false);
+    public void AddEndElement(int column) {
+        var cell = Instantiate(commingSoonCellPrefab);
+        var parentContentTran = nestedScrollRectsContents[column];
+        cell.transform.SetParent(parentContentTran, false);
     }
 
     public void UpdateButtons() {

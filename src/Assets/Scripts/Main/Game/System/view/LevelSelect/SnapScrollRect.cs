@@ -54,7 +54,7 @@ public class SnapScrollRect: ScrollRect {
 	public override void OnEndDrag(PointerEventData eventData) {
 		base.OnEndDrag(eventData);
 
-		nextIndex = SnapSceneIndex();
+		nextIndex = SnapPageIndex();
 		targetPosition = SnapPosition(nextIndex);
 
 		dragging = false;
@@ -79,7 +79,7 @@ public class SnapScrollRect: ScrollRect {
 		}
 	}
     
-	private int SnapSceneIndex() {
+	private int SnapPageIndex() {
 
 		var comp = 0f;
 		if(dragBeginPosition - normalizedPosition.x <= 0) { // コンテンツは左方向に移動している場合

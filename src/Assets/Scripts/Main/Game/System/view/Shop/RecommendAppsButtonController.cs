@@ -44,7 +44,7 @@ public class RecommendAppsButtonController: MonoBehaviour {
 			  if(consumable) {
 				  try {
 					  // タイマーフラグをチェック
-					  TimerFlag.Comsume(TimerFlagKeyRecommendApp, timeSec);
+					  TimerFlag.Consume(TimerFlagKeyRecommendApp, timeSec);
 					  TimerFlag.Save();
 					  // 報酬を付加する
 					  var itemPersistanceInfo = ItemPersistanceInfo.Instance;

@@ -13,7 +13,7 @@ public class RecommendCellButton: MonoBehaviour {
 
     public event Action<RecommendCellButton> OnClickEvent;
 
-    public string TrackindId { get; set; }
+    public string TrackingId { get; set; }
     public string StoreUrl { get; set; }
     public string IconUrl { get; private set; }
 
@@ -29,7 +29,7 @@ public class RecommendCellButton: MonoBehaviour {
         titleText.text = title;
     }
 
-    public void SetSubTitlteText(string subTitle) {
+    public void SetSubTitleText(string subTitle) {
         subTitleText.text = subTitle;
     }
 

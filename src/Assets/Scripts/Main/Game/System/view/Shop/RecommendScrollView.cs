@@ -16,9 +16,9 @@ public class RecommendScrollView: MonoBehaviour {
         var recommendCellButtonGameObject = Instantiate(recommendCellButtonPrefab);
         var recommendCellButton = recommendCellButtonGameObject.GetComponent<RecommendCellButton>();
         recommendCellButtonGameObject.transform.SetParent(content, false);
-        recommendCellButton.TrackindId = id;
+        recommendCellButton.TrackingId = id;
         recommendCellButton.SetTitleText(title);
-        recommendCellButton.SetSubTitlteText(subTitle);
+        recommendCellButton.SetSubTitleText(subTitle);
         recommendCellButton.SetIcon(icon);
         recommendCellButton.StoreUrl = url;
         recommendCellButton.OnClickEvent += OnButtonClickEvent;
@@ -29,7 +29,7 @@ public class RecommendScrollView: MonoBehaviour {
             return;
         }
         Application.OpenURL(button.StoreUrl);
-        GAWrapper.LogRecommendAppButton(button.TrackindId, GAWrapper.RecommendDialogLabel.tap);
+        GAWrapper.LogRecommendAppButton(button.TrackingId, GAWrapper.RecommendDialogLabel.tap);
     }
 
     public void Clear() {

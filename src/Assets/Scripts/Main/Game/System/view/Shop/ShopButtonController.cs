@@ -38,7 +38,7 @@ public class ShopButtonController: MonoBehaviour {
           })
           .Subscribe(timeSec => {
               try {
-                  TimerFlag.Comsume(TimerFlagKeyShopButton, timeSec);
+                  TimerFlag.Consume(TimerFlagKeyShopButton, timeSec);
                   TimerFlag.Save();
                   var itemPersistanceInfo = ItemPersistanceInfo.Instance;
                   itemPersistanceInfo.AddHintItem(1);

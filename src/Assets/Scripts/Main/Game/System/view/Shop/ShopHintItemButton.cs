@@ -13,5 +13,5 @@ public class ShopHintItemButton: ShopPricedItemButton {
 		set { hintCountText.text = value.ToString(); }
 	}
 
-	public bool IsBatchVisible { get { return badge.activeSelf; } set { badge.SetActive(value); } }
+	public bool IsBadgeVisible { get { return badge.activeSelf; } set { badge.SetActive(value); } }
 }

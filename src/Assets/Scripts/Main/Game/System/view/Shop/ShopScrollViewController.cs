@@ -61,7 +61,7 @@ public class ShopScrollViewController: MonoBehaviour {
 		  shopHintItemButton.ProductText = item.LocalProductName;
 		  shopHintItemButton.PriceText = item.LocalPrice;
 		  shopHintItemButton.HintCount = item.Extra;
-		  shopHintItemButton.IsBatchVisible = (item.Code == bestCode);
+		  shopHintItemButton.IsBadgeVisible = (item.Code == bestCode);
 		  shopHintItemButton.Item = item;
 		});
 	}
