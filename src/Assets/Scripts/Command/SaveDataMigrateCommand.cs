@@ -27,14 +27,11 @@ public static class SaveDataMigrateCommand
 		{
 			for (var i = 0; i < updateInfos.Count; i++)
 			{
-				var version = updateInfos [i];
-				appInfo.AddUpdateHistory (version);
+				appInfo.AddUpdateHistory (updateInfos [i]);
 			}
 		}
-		var soundEnable = saveData.soundOnFlag;
-		appInfo.SoundEnable = soundEnable;
-		var storeReview = saveData.reviewFlag;
-		appInfo.StoreReviewDone = storeReview;
+		appInfo.SoundEnable = saveData.soundOnFlag;
+		appInfo.StoreReviewDone = saveData.reviewFlag;
 		if (saveData.IsTutorialNormalFinished)
 		{
 			appInfo.AddTutorialHistory (TutorialType.Normal);
@@ -51,8 +48,7 @@ public static class SaveDataMigrateCommand
 		{
 			for (var j = 0; j < 50; j++)
 			{
-				var clear = saveData.IsStageClear (i, j);
-				if(!clear) continue;
+				if(!saveData.IsStageClear (i, j)) continue;
 				stageInfo.ClearStage (0, i, j);
 			}
 		}

@@ -134,8 +134,7 @@ public class ServerTimeManager : MonoBehaviour
                 continue;
             }
 
-            double value = parseDatetime.ToUnixTimeSec();
-            ServerUnixTimeSec = value;
+            ServerUnixTimeSec = parseDatetime.ToUnixTimeSec();
             onSuccess(ServerUnixTimeSec.Value);
             
             yield break;

@@ -54,9 +54,8 @@ public static class DataSerializer
             }
 
             var property = info.CreateJsonPropertyInfo(field.FieldType, field.Name);
-            var f = field;
-            property.Get = obj => f.GetValue(obj);
-            property.Set = (obj, value) => f.SetValue(obj, value);
+            property.Get = obj => field.GetValue(obj);
+            property.Set = (obj, value) => field.SetValue(obj, value);
             info.Properties.Add(property);
         }
 

@@ -236,7 +236,6 @@ public class DailyBonusManager : MonoBehaviour
             }
 
             string dateHeader = string.Empty;
-            Exception exception = null;
 
             using var request = UnityWebRequest.Get(HttpNTPServerUrl);
             yield return request.Send();
@@ -288,7 +287,7 @@ public class DailyBonusManager : MonoBehaviour
         {
             PersistenceCheckoutTimeSec(serverTimeSec.Value);
 
-            SecTimeUntilNextLoginBonus = (double)intervalSecTimeToEnableBonus;
+            SecTimeUntilNextLoginBonus = intervalSecTimeToEnableBonus;
             CurrentState = State.Wait;
         }
         else
@@ -301,7 +300,7 @@ public class DailyBonusManager : MonoBehaviour
                 {
                 }));
 
-            SecTimeUntilNextLoginBonus = (double)intervalSecTimeToEnableBonus;
+            SecTimeUntilNextLoginBonus = intervalSecTimeToEnableBonus;
             CurrentState = State.Wait;
         }
     }

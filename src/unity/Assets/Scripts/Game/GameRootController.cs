@@ -78,8 +78,7 @@ namespace Main.Game
             {
                 Vector2 point;
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(PointRootRectTrans, Input.mousePosition, Camera.main, out point);
-                Vector3 result = (Vector3)point;
-                return result;
+                return point;
             }
         }
 
@@ -669,7 +668,7 @@ namespace Main.Game
                 }
 
                 var index = i;
-                var time = Observable.Timer(TimeSpan.FromSeconds(0.6f * loopIndex)).Subscribe(_ =>
+                Observable.Timer(TimeSpan.FromSeconds(0.6f * loopIndex)).Subscribe(_ =>
                 {
                     pointEffectObservable = PointEffect(pointController.transform, 1f, 1f, true);
                     pointController.AddHintRouteNumber(index + 1);

@@ -37,8 +37,6 @@ namespace Main.Game {
                 return;
             }
 
-            var spi = StageClearPersistanceInfo.Instance;
-
             var world = SceneData.WorldInfo;
             world1StageCounts = world.areas.SelectMany(area => area.stages).Count();
             world2StageCounts = SceneData.World2Info.areas.SelectMany(area => area.stages).Count();
@@ -60,8 +58,6 @@ namespace Main.Game {
                 button.Set(0, i);
             }
 
-            var worldInfo2 = SceneData.World2Info;
-            var areaList2 = worldInfo2.areas;
             for(var i = 0; i < LuminousWorldConstant.CountOfLevels; i++) {
                 var button = multiColumnScrollView.AddElement(1);
                 button.Set(1, i);

@@ -24,7 +24,6 @@ public class RecommendAppsButtonController: MonoBehaviour {
 
 	private void Start() {
 		serverTimeManager = ServerTimeManager.Instance;
-		var nullableTimeSec = serverTimeManager.ServerUnixTimeSec;
 		// 一度もない場合
 		if(!TimerFlag.IsRegistered(TimerFlagKeyRecommendApp)) {
 			TimerFlag.Register(TimerFlagKeyRecommendApp, IntervalTimeSec);

@@ -19,7 +19,6 @@ public class ShopButtonController: MonoBehaviour {
     
     private void Start() {
         serverTimeManager = ServerTimeManager.Instance;
-        var nullableTimeSec = serverTimeManager.ServerUnixTimeSec;
         if(!TimerFlag.IsRegistered(TimerFlagKeyShopButton)) {
             TimerFlag.Register(TimerFlagKeyShopButton, IntervalTimeSec);
             TimerFlag.Save();
