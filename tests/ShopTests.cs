@@ -1,4 +1,4 @@
-// Issue 7: the shop, ads, the daily bonus, the shop button's free hint and tracking, through the example's scene.
+// The shop, ads, the daily bonus, the shop button's free hint and tracking, through the example's scene.
 using System;
 using System.IO;
 using System.Linq;
